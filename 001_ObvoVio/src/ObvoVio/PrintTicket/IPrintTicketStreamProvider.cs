@@ -1,0 +1,17 @@
+/*
+ * Exposes a print ticket's read and write streams and a change notification.
+ */
+using System.IO;
+
+using EzVWA = ObvoVio.PrinterExtension.Lib.Types;
+
+namespace ObvoVio.PrintTicket
+{
+    public interface IPrintTicketStreamProvider
+    {
+        Stream GetReadStream();
+        Stream GetWriteStream();
+        void NotifyXmlChanged();
+    }
+
+}

@@ -1,0 +1,161 @@
+using System.Collections.Generic;
+
+namespace ObvoVio.PrinterExtension.Localize
+{
+	public static class StringIds
+	{
+		public static List<StringId> StringIdList;
+		public class StringId
+		{
+			public StringId(string str)
+			{
+				Value = str;
+				if (StringIdList == null)
+					StringIdList = new List<StringId>();
+				StringIdList.Add(this);
+			}
+			public string Value { get; private set; }
+		}
+		public static StringId Alignment_Center_Name = new StringId("Alignment_Center_Name");
+		public static StringId Alignment_Left_Name = new StringId("Alignment_Left_Name");
+		public static StringId Alignment_Right_Name = new StringId("Alignment_Right_Name");
+		public static StringId Button_Cancel_Label = new StringId("Button_Cancel_Label");
+		public static StringId Button_CancelPrint_Label = new StringId("Button_CancelPrint_Label");
+		public static StringId Button_Changes_Discard_Label = new StringId("Button_Changes_Discard_Label");
+		public static StringId Button_Changes_Save_Label = new StringId("Button_Changes_Save_Label");
+		public static StringId Button_Confirm_Label = new StringId("Button_Confirm_Label");
+		public static StringId Button_Connect_Label = new StringId("Button_Connect_Label");
+		public static StringId Button_No_Label = new StringId("Button_No_Label");
+		public static StringId Button_Print_Label = new StringId("Button_Print_Label");
+		public static StringId Button_Reset_Label = new StringId("Button_Reset_Label");
+		public static StringId Button_ShowLess_Label = new StringId("Button_ShowLess_Label");
+		public static StringId Button_ShowMore_Label = new StringId("Button_ShowMore_Label");
+		public static StringId Button_Stop_Label = new StringId("Button_Stop_Label");
+		public static StringId Button_TemplateDelete_Label = new StringId("Button_TemplateDelete_Label");
+		public static StringId Button_TemplateDoNotShare_Label = new StringId("Button_TemplateDoNotShare_Label");
+		public static StringId Button_TemplateRename_Label = new StringId("Button_TemplateRename_Label");
+		public static StringId Button_TemplateSave_Label = new StringId("Button_TemplateSave_Label");
+		public static StringId Button_TemplateShare_Label = new StringId("Button_TemplateShare_Label");
+		public static StringId Button_Yes_Label = new StringId("Button_Yes_Label");
+		public static StringId Collation_Reverse_Name = new StringId("Collation_Reverse_Name");
+		public static StringId Collation_SmartStacking_Name = new StringId("Collation_SmartStacking_Name");
+		public static StringId ColorMode_BlackWhite_Name = new StringId("ColorMode_BlackWhite_Name");
+		public static StringId ColorMode_Color_Name = new StringId("ColorMode_Color_Name");
+		public static StringId ColorMode_Gray_Name = new StringId("ColorMode_Gray_Name");
+		public static StringId ColorMode_NoneAvailable_Name = new StringId("ColorMode_NoneAvailable_Name");
+		public static StringId DriverVersion_Name = new StringId("DriverVersion_Name");
+		public static StringId ExitTray_Below_Name = new StringId("ExitTray_Below_Name");
+		public static StringId ExitTray_Default_Name = new StringId("ExitTray_Default_Name");
+		public static StringId ExitTray_Front_Name = new StringId("ExitTray_Front_Name");
+		public static StringId ExitTray_Rear_Name = new StringId("ExitTray_Rear_Name");
+		public static StringId ExitTray_Top_Name = new StringId("ExitTray_Top_Name");
+		public static StringId FileOutput_AddXMLSettings_Name = new StringId("FileOutput_AddXMLSettings_Name");
+		public static StringId FileOutput_Header = new StringId("FileOutput_Header");
+		public static StringId FoldingPreset_DoFolding_Name = new StringId("FoldingPreset_DoFolding_Name");
+		public static StringId FoldingPreset_NoFolding_Name = new StringId("FoldingPreset_NoFolding_Name");
+		public static StringId Generic_Default = new StringId("Generic_Default");
+		public static StringId Generic_Off = new StringId("Generic_Off");
+		public static StringId Generic_On = new StringId("Generic_On");
+		public static StringId Margin_ClipImage_Name = new StringId("Margin_ClipImage_Name");
+		public static StringId Margin_ExpandPage_Name = new StringId("Margin_ExpandPage_Name");
+		public static StringId Margin_LeftRight_Name = new StringId("Margin_LeftRight_Name");
+		public static StringId Margin_None_Name = new StringId("Margin_None_Name");
+		public static StringId Margin_ShrinkImage_Name = new StringId("Margin_ShrinkImage_Name");
+		public static StringId Margin_TopBottom_Name = new StringId("Margin_TopBottom_Name");
+		public static StringId MeasurementUnits_Inches_Name = new StringId("MeasurementUnits_Inches_Name");
+		public static StringId MeasurementUnits_Inches_Short_Name = new StringId("MeasurementUnits_Inches_Short_Name");
+		public static StringId MeasurementUnits_Millimeters_Name = new StringId("MeasurementUnits_Millimeters_Name");
+		public static StringId MeasurementUnits_Millimeters_Short_Name = new StringId("MeasurementUnits_Millimeters_Short_Name");
+		public static StringId Media_Bond_Name = new StringId("Media_Bond_Name");
+		public static StringId Media_Film_Name = new StringId("Media_Film_Name");
+		public static StringId Media_Vellum_Name = new StringId("Media_Vellum_Name");
+		public static StringId MediaSource_Auto_Name = new StringId("MediaSource_Auto_Name");
+		public static StringId MediaSource_ByPass_Name = new StringId("MediaSource_ByPass_Name");
+		public static StringId MediaSource_Cassette_Name = new StringId("MediaSource_Cassette_Name");
+		public static StringId MediaSource_Roll_Name = new StringId("MediaSource_Roll_Name");
+		public static StringId Orientation_Landscape_Name = new StringId("Orientation_Landscape_Name");
+		public static StringId Orientation_Portrait_Name = new StringId("Orientation_Portrait_Name");
+		public static StringId Orientation_ReverseLandscape_Name = new StringId("Orientation_ReverseLandscape_Name");
+		public static StringId Orientation_ReversePortrait_Name = new StringId("Orientation_ReversePortrait_Name");
+		public static StringId PageSize_Custom_Name = new StringId("PageSize_Custom_Name");
+		public static StringId PageSize_ShowDimensions_Header = new StringId("PageSize_ShowDimensions_Header");
+		public static StringId PageSizeCustom_Header = new StringId("PageSizeCustom_Header");
+		public static StringId PageSources_AllPrinters_Name = new StringId("PageSources_AllPrinters_Name");
+		public static StringId PageSources_Header = new StringId("PageSources_Header");
+		public static StringId PageSources_Printer_Name = new StringId("PageSources_Printer_Name");
+		public static StringId PageSources_Server_Name = new StringId("PageSources_Server_Name");
+		public static StringId PageSources_UserDefined = new StringId("PageSources_UserDefined");
+		public static StringId Password_Header = new StringId("Password_Header");
+		public static StringId Preferences_EnableSNMP = new StringId("Preferences_EnableSNMP");
+		public static StringId Preferences_Header = new StringId("Preferences_Header");
+		public static StringId Preferences_SaveChanges = new StringId("Preferences_SaveChanges");
+		public static StringId Preferences_SaveChangesByApplications_Name = new StringId("Preferences_SaveChangesByApplications_Name");
+		public static StringId PrinterInfo_Description_Name = new StringId("PrinterInfo_Description_Name");
+		public static StringId PrinterInfo_HostIpAddress_Name = new StringId("PrinterInfo_HostIpAddress_Name");
+		public static StringId PrinterInfo_Location_Name = new StringId("PrinterInfo_Location_Name");
+		public static StringId PrinterInfo_MACaddress_Name = new StringId("PrinterInfo_MACaddress_Name");
+		public static StringId PrinterInfo_Name_Name = new StringId("PrinterInfo_Name_Name");
+		public static StringId PrinterInfo_Port_Name = new StringId("PrinterInfo_Port_Name");
+		public static StringId PrinterInfo_SnmpCommunity_Name = new StringId("PrinterInfo_SnmpCommunity_Name");
+		public static StringId PrinterInfo_WebPage_Name = new StringId("PrinterInfo_WebPage_Name");
+		public static StringId PrinterStatus_Connected = new StringId("PrinterStatus_Connected");
+		public static StringId PrinterStatus_ConnectingToPrinter = new StringId("PrinterStatus_ConnectingToPrinter");
+		public static StringId PrinterStatus_NoConnection = new StringId("PrinterStatus_NoConnection");
+		public static StringId PrinterStatus_RetrievingData = new StringId("PrinterStatus_RetrievingData");
+		public static StringId PrinterStatus_SearchingForPrinters = new StringId("PrinterStatus_SearchingForPrinters");
+		public static StringId PrinterStatus_SnmpIsDisabled = new StringId("PrinterStatus_SnmpIsDisabled");
+		public static StringId PrinterStatus_WakingPrinter = new StringId("PrinterStatus_WakingPrinter");
+		public static StringId PrintQuailityPreset_Draft_Name = new StringId("PrintQuailityPreset_Draft_Name");
+		public static StringId PrintQualityPreset_Cad_Name = new StringId("PrintQualityPreset_Cad_Name");
+		public static StringId PrintQualityPreset_Graphics_Name = new StringId("PrintQualityPreset_Graphics_Name");
+		public static StringId PrintQualityPreset_Line_Name = new StringId("PrintQualityPreset_Line_Name");
+		public static StringId PrintQualityPreset_Photo_Name = new StringId("PrintQualityPreset_Photo_Name");
+		public static StringId PrintQualityPreset_Quality_Name = new StringId("PrintQualityPreset_Quality_Name");
+		public static StringId PrintTimePreview_Header = new StringId("PrintTimePreview_Header");
+		public static StringId RemoveBorder_AllEdges_Name = new StringId("RemoveBorder_AllEdges_Name");
+		public static StringId RemoveBorder_TrailingEdge_Name = new StringId("RemoveBorder_TrailingEdge_Name");
+		public static StringId SecurePrint_PIN_Name = new StringId("SecurePrint_PIN_Name");
+		public static StringId SecurePrint_UserPassword_Name = new StringId("SecurePrint_UserPassword_Name");
+		public static StringId Separator_Job_Name = new StringId("Separator_Job_Name");
+		public static StringId Separator_JobSet_Name = new StringId("Separator_JobSet_Name");
+		public static StringId Separator_None_Name = new StringId("Separator_None_Name");
+		public static StringId Separator_Set_Name = new StringId("Separator_Set_Name");
+		public static StringId Settings_Preferences_Header = new StringId("Settings_Preferences_Header");
+		public static StringId StampPreset_NoStamp_Name = new StringId("StampPreset_NoStamp_Name");
+		public static StringId Template_Default_Name = new StringId("Template_Default_Name");
+		public static StringId Template_SaveChanges = new StringId("Template_SaveChanges");
+		public static StringId Tile_Alignment_Header = new StringId("Tile_Alignment_Header");
+		public static StringId Tile_Brightness_Header = new StringId("Tile_Brightness_Header");
+		public static StringId Tile_Collation_Header = new StringId("Tile_Collation_Header");
+		public static StringId Tile_ColorAdjustments_Header = new StringId("Tile_ColorAdjustments_Header");
+		public static StringId Tile_ColorMode_Header = new StringId("Tile_ColorMode_Header");
+		public static StringId Tile_Copies_Header = new StringId("Tile_Copies_Header");
+		public static StringId Tile_Department_Header = new StringId("Tile_Department_Header");
+		public static StringId Tile_ExitTray_Header = new StringId("Tile_ExitTray_Header");
+		public static StringId Tile_Folding_Header = new StringId("Tile_Folding_Header");
+		public static StringId Tile_JobOwner_Header = new StringId("Tile_JobOwner_Header");
+		public static StringId Tile_Margin_Header = new StringId("Tile_Margin_Header");
+		public static StringId Tile_Media_Header = new StringId("Tile_Media_Header");
+		public static StringId Tile_MediaSource_Header = new StringId("Tile_MediaSource_Header");
+		public static StringId Tile_MediaType_Header = new StringId("Tile_MediaType_Header");
+		public static StringId Tile_Mirror_Header = new StringId("Tile_Mirror_Header");
+		public static StringId Tile_Orientation_Header = new StringId("Tile_Orientation_Header");
+		public static StringId Tile_PageSize_Header = new StringId("Tile_PageSize_Header");
+		public static StringId Tile_Printer_Header = new StringId("Tile_Printer_Header");
+		public static StringId Tile_PrintQualityPreset_Header = new StringId("Tile_PrintQualityPreset_Header");
+		public static StringId Tile_Project_Header = new StringId("Tile_Project_Header");
+		public static StringId Tile_PsPresets_Header = new StringId("Tile_PsPresets_Header");
+		public static StringId Tile_RemoveBorders_Header = new StringId("Tile_RemoveBorders_Header");
+		public static StringId Tile_Scaling_Header = new StringId("Tile_Scaling_Header");
+		public static StringId Tile_SecurePrint_Header = new StringId("Tile_SecurePrint_Header");
+		public static StringId Tile_Separator_Header = new StringId("Tile_Separator_Header");
+		public static StringId Tile_Stamp_Header = new StringId("Tile_Stamp_Header");
+		public static StringId Tile_Toner_Header = new StringId("Tile_Toner_Header");
+		public static StringId Title_PrintPreferences = new StringId("Title_PrintPreferences");
+		public static StringId Title_TemplateEdit = new StringId("Title_TemplateEdit");
+		public static StringId Title_TemplateName = new StringId("Title_TemplateName");
+		public static StringId Title_Templates = new StringId("Title_Templates");
+		public static StringId TonerLevel_Empty = new StringId("TonerLevel_Empty");
+		public static StringId TonerLevel_OK = new StringId("TonerLevel_OK");
+	}
+}
