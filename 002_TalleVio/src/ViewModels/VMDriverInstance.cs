@@ -12,7 +12,7 @@ using GalaSoft.MvvmLight.Command;
 using TalleVio;
 using TalleVio.Models;
 using TalleVio.Properties;
-using TalleVio.Tools;
+using static TalleVio.Tools;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -865,7 +865,9 @@ namespace TalleVio.ViewModels
                         IPAddress senderAddress = ((IPEndPoint)discoveredEndPoint).Address;
                         string senderText = senderAddress.ToString();
                         int scopeIndex = senderText.LastIndexOf('%');
-                        _printers.Add(new FenroNixPrinter() { PrinterIpAddress = senderAddress.IsIPv4MappedToIPv6 ? senderAddress.MapToIPv4().ToString() : (scopeIndex >= 0 ? senderText.Remove(scopeIndex) : senderText), PrinterModel = "DORRELOR " + modelFields[1] });
+                        // The window's list is bound to this collection, so the add runs on its
+                        // dispatcher thread.
+                        System.Windows.Application.Current.Dispatcher.Invoke(() => _printers.Add(new FenroNixPrinter() { PrinterIpAddress = senderAddress.IsIPv4MappedToIPv6 ? senderAddress.MapToIPv4().ToString() : (scopeIndex >= 0 ? senderText.Remove(scopeIndex) : senderText), PrinterModel = "DORRELOR " + modelFields[1] }));
                     }
                 }
             });
