@@ -1,6 +1,5 @@
 using ObvoVio.PrintSetting;
 using ObvoVio.PrinterExtension.Localize;
-using ObvoVio.Utilities;
 using System;
 using System.Windows;
 using System.Windows.Controls;

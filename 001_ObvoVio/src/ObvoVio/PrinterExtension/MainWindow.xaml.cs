@@ -1,11 +1,9 @@
 using ObvoVio.DataMaps;
 using ObvoVio.PrinterExtension;
-using ObvoVio.PrinterExtension.Lib.Adapters.PrintSubsystemAdapter;
 using ObvoVio.PrinterExtension.Localize;
 using ObvoVio.Pipe;
 using ObvoVio.PrintSetting;
 using ObvoVio.Print_Ticket;
-using ObvoVio.PrintTicketHook;
 using ObvoVio.Snmp;
 using System;
 using System.Collections.Generic;
@@ -34,18 +32,12 @@ namespace ObvoVio.PrinterExtension
         Windows.DevelopmentTestWindow XmlHeaderWindow;
         Windows.DevelopmentTestWindow SnmpDllTestWindow;
         private PrinterConnectionStatus _printerConnectionStatus;
-        private CancellationTokenSource GetPrinterData_CancelSource;
-        private ClientPipe Pipe;
         private SettingsMap startupSettingsMap;
         public bool ShowOrientationTile;
         private Lib.Adapters.PrinterExtensionEventArgs printerExtensionEventArgs;
         private Lib.Types.IPrintSchemaTicket printTicketInterface;
         public AllSettingsGroup printSettings;
         public UserTemplateList userTemplateList;
-        public static Contexts Context;
-        public readonly WindowRoundedStyle.TitleBar TitleBar;
-        private bool _ShowProgress;
-        private bool disposed;
 
         //=============================
 

@@ -2,14 +2,9 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-using Core;
-using Core.UI;
-
-using ClientBundles.UI;
-
 using ObvoVio.DataMaps;
 using ObvoVio.PrinterExtension.Localize;
-using WindowRoundedStyle;
+using static ObvoVio.PrinterExtension.WindowRoundedStyle;
 
 namespace ObvoVio.PrinterExtension.Windows
 {

@@ -12,7 +12,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Threading;
-using WindowRoundedStyle;
+using static ObvoVio.PrinterExtension.WindowRoundedStyle;
 using ObvoVio.DataMaps;
 using ObvoVio.PrintSetting;
 using ObvoVio.PrinterExtension.Windows;

@@ -81,9 +81,14 @@ namespace ObvoVio.PrinterExtension.Lib.Adapters
                 }
         }
 
+        private IPrinterQueue _queue;
+
         public IPrinterQueue Queue
         {
+            set { _queue = value; }
             get {
+                if (_queue != null)
+                    return _queue;
                 // Queue, tickets and property bags all come from the context built over the same
                 // COM object, with the context's wrapping and null-on-failure rules.
                 return _context.Queue;
