@@ -350,7 +350,7 @@ namespace ObvoVio.DataMaps
          return sb.ToString();
       }
 
-      public static bool HaveSameSettings(SettingsMap settingsMapA, SettingsMap settingsMapB, int[] IgnoreKeys)
+      public static bool HaveSameSettings(SettingsMap settingsMapA, SettingsMap settingsMapB, int[] IgnoreKeys = null)
       {
          // Treat nulls as equal.
          if ((settingsMapA == null) && (settingsMapB == null))

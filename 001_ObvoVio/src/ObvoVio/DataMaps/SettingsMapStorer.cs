@@ -34,7 +34,7 @@ namespace ObvoVio.DataMaps
             return false;
         }
 
-        public static bool SaveToPrintTicket(string printTicketName, SettingsMap settingsMap = null, bool CheckLength = true)
+        public static bool SaveToPrintTicket(string printTicketName, SettingsMap settingsMap = null, bool CheckLength = true, bool overwriteValues = true)
         {
             try
             {
@@ -56,6 +56,12 @@ namespace ObvoVio.DataMaps
                         immutablePrinterString = "";
                         success = false;
                     }
+                }
+
+                // Without overwriteValues a value the ticket already holds is kept.
+                if (!overwriteValues && PrintTicketStreamHandler.GetParametertValue(printTicketName).Length > 0)
+                {
+                    return success;
                 }
 
                 if (!PrintTicketStreamHandler.SetParameterValue(printTicketName, immutablePrinterString))

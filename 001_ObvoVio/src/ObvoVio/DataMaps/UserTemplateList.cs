@@ -69,7 +69,7 @@ namespace ObvoVio.DataMaps
             }
         }
 
-        public void SaveToPrintTicket(bool SaveShared = false)
+        public void SaveToPrintTicket(bool forceSaveRootItems = false)
         {
             try
             {
@@ -111,7 +111,7 @@ namespace ObvoVio.DataMaps
 
                 // save shared templates
 
-                if (SaveShared)
+                if (forceSaveRootItems)
                 {
                     while (count <= TemplateCountMax * 2)
                     {
@@ -290,7 +290,7 @@ namespace ObvoVio.DataMaps
 
         public void SortListByName()
         {
-            var comparer = new Milatec.Sort.StringNumericComparer(CultureManager.CurrentCultureInfo);
+            IComparer<string> comparer = new Milatec.Sort.StringNumericComparer(CultureManager.CurrentCultureInfo);
 
             try
             {

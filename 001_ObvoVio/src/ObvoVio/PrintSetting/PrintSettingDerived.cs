@@ -153,10 +153,10 @@ namespace ObvoVio.PrintSetting
     {
         public class Methods
         {
-            public static string None = "None";
-            public static string ShrinkImage = "ShrinkImage";
-            public static string ClipImage = "ClipImage";
-            public static string ExpandPage = "ExpandPage";
+            public const string None = "None";
+            public const string ShrinkImage = "ShrinkImage";
+            public const string ClipImage = "ClipImage";
+            public const string ExpandPage = "ExpandPage";
         }
 
         public MarginMethodSetting() :

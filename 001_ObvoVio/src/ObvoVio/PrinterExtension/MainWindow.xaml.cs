@@ -38,6 +38,9 @@ namespace ObvoVio.PrinterExtension
         private Lib.Types.IPrintSchemaTicket printTicketInterface;
         public AllSettingsGroup printSettings;
         public UserTemplateList userTemplateList;
+        private Lib.Types.IPrinterQueue PrinterQueue;
+        private Lib.Types.IPrinterPropertyBag UserPropertyBag;
+        public event PropertyChangedEventHandler PropertyChanged;
 
         //=============================
 
@@ -376,7 +379,7 @@ namespace ObvoVio.PrinterExtension
             {
                 printerConnection.SnmpCommunity = window.textBox2.Text;
                 window.CloseDialog(false);
-                SearchForPrintersAsync();
+                AsyncGetPrinterList();
             }
         }
 

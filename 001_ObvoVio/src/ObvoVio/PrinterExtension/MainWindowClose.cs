@@ -56,7 +56,7 @@ namespace ObvoVio.PrinterExtension
                 UISettings.WindowWidth = (int)RestoreBounds.Width;
             }
 
-            if (Context == Contexts.KeepPropertyBag)
+            if (Context == Contexts.Normal)
             {
                 DataMaps.SettingsMap settingsMap = new DataMaps.SettingsMap();
                 printSettings.SaveToSettingsMap(settingsMap);
@@ -230,7 +230,7 @@ namespace ObvoVio.PrinterExtension
 
         private void ContinueWithCancelRequest()
         {
-            if (Context == Contexts.KeepPropertyBag)
+            if (Context == Contexts.Normal)
             {
                 if (ConnectionStatus == PrinterConnectionStatus.Connected ||
                     ConnectionStatus == PrinterConnectionStatus.SnmpDisabled)
@@ -524,7 +524,7 @@ namespace ObvoVio.PrinterExtension
             }
             catch (Exception ex)
             {
-                if (ObvoVio.Milatec.Log.MilatecExceptionHandler.Show(ex))
+                if (Milatec.Log.MilatecExceptionHandler.Show(ex))
                     CancelRequestAndCloseWindow();
             }
         }
@@ -629,7 +629,7 @@ namespace ObvoVio.PrinterExtension
             }
             catch (Exception ex)
             {
-                if (ObvoVio.Milatec.Log.MilatecExceptionHandler.Show(ex))
+                if (Milatec.Log.MilatecExceptionHandler.Show(ex))
                     CancelRequestAndCloseWindow();
             }
         }
@@ -664,7 +664,7 @@ namespace ObvoVio.PrinterExtension
             }
             catch (Exception ex)
             {
-                if (ObvoVio.Milatec.Log.MilatecExceptionHandler.Show(ex))
+                if (Milatec.Log.MilatecExceptionHandler.Show(ex))
                     CancelRequestAndCloseWindow();
             }
         }
@@ -687,7 +687,7 @@ namespace ObvoVio.PrinterExtension
             }
             catch (Exception ex)
             {
-                if (ObvoVio.Milatec.Log.MilatecExceptionHandler.Show(ex))
+                if (Milatec.Log.MilatecExceptionHandler.Show(ex))
                     CancelRequestAndCloseWindow();
             }
         }

@@ -50,12 +50,12 @@ namespace ObvoVio.PrinterExtension
             //
             // Add account info
             //
-            SnmpDllCaller.SetDorrelorHeaderItem("UserName", UserName);
-            SnmpDllCaller.SetDorrelorHeaderItem("AcctInfo0Name", ProjectName);
-            SnmpDllCaller.SetDorrelorHeaderItem("AcctInfo1Name", DepartmentName);
-            SnmpDllCaller.SetDorrelorHeaderItem("UserValidPassword", EncryptedString.Encrypt(printSettings.User.PasswordDisplaySetting));
-            SnmpDllCaller.SetDorrelorHeaderItem("AcctInfo0ValidPassword", EncryptedString.Encrypt(printSettings.Project.PasswordDisplaySetting));
-            SnmpDllCaller.SetDorrelorHeaderItem("AcctInfo1ValidPassword", EncryptedString.Encrypt(printSettings.Department.PasswordDisplaySetting));
+            SnmpDllCaller.SetSolvaLiaItem("UserName", UserName);
+            SnmpDllCaller.SetSolvaLiaItem("AcctInfo0Name", ProjectName);
+            SnmpDllCaller.SetSolvaLiaItem("AcctInfo1Name", DepartmentName);
+            SnmpDllCaller.SetSolvaLiaItem("UserValidPassword", EncryptedString.Encrypt(printSettings.User.PasswordDisplaySetting));
+            SnmpDllCaller.SetSolvaLiaItem("AcctInfo0ValidPassword", EncryptedString.Encrypt(printSettings.Project.PasswordDisplaySetting));
+            SnmpDllCaller.SetSolvaLiaItem("AcctInfo1ValidPassword", EncryptedString.Encrypt(printSettings.Department.PasswordDisplaySetting));
 
             //
             // Add settings
@@ -63,28 +63,28 @@ namespace ObvoVio.PrinterExtension
             // Instead of asking the OS string for a specific page size,
             // we send the page size micron extents to the printer.
             //
-            SnmpDllCaller.SetDorrelorHeaderItem("Alignment", printSettings.AlignmentSetting.DisplaySetting);
-            SnmpDllCaller.SetDorrelorHeaderItem("Collation", printSettings.CollationSetting.DisplaySetting);
-            SnmpDllCaller.SetDorrelorHeaderItem("ColorShiftBrightness", printSettings.ColorAdjustmentsSetting.ColorBrightnessShift.ToString());
-            SnmpDllCaller.SetDorrelorHeaderItem("ColorShiftGreenRed", printSettings.ColorAdjustmentsSetting.GreenRedShift.ToString());
-            SnmpDllCaller.SetDorrelorHeaderItem("ColorShiftBlueYellow", printSettings.ColorAdjustmentsSetting.BlueYellowShift.ToString());
-            SnmpDllCaller.SetDorrelorHeaderItem("ColorMode", printSettings.ColorMode.DisplaySetting);
-            SnmpDllCaller.SetDorrelorHeaderItem("Copies", printSettings.CopiesSetting.DisplaySetting);
-            SnmpDllCaller.SetDorrelorHeaderItem("ExitTray", printSettings.ExitTray.DisplaySetting);
-            SnmpDllCaller.SetDorrelorHeaderItem("FolderPresetName", printSettings.Folder.DisplaySetting);
-            SnmpDllCaller.SetDorrelorHeaderItem("MediaSource", printSettings.MediaSourceSetting.DisplaySetting);
-            SnmpDllCaller.SetDorrelorHeaderItem("MediaName", printSettings.MediaType.DisplaySetting);
-            SnmpDllCaller.SetDorrelorHeaderItem("Mirror", printSettings.MirrorSetting.DisplaySetting);
-            SnmpDllCaller.SetDorrelorHeaderItem("Orientation", printSettings.OrientationSetting.DisplaySetting);
-            SnmpDllCaller.SetDorrelorHeaderItem("PsPresetName", printSettings.PsPreset.DisplaySetting);
-            SnmpDllCaller.SetDorrelorHeaderItem("QualityPresetName", printSettings.Quality.DisplaySetting);
-            SnmpDllCaller.SetDorrelorHeaderItem("RemoveBorder", printSettings.RemoveBorderSetting.DisplaySetting);
-            SnmpDllCaller.SetDorrelorHeaderItem("Scaling", printSettings.ScalingSetting.DisplaySetting);
-            SnmpDllCaller.SetDorrelorHeaderItem("SecurePrint", printSettings.SecurePrint.DisplaySetting);
-            SnmpDllCaller.SetDorrelorHeaderItem("Separator", printSettings.SeparatorSetting.DisplaySetting);
-            SnmpDllCaller.SetDorrelorHeaderItem("StampName", printSettings.Stamp.DisplaySetting);
-            SnmpDllCaller.SetDorrelorHeaderItem("CurrentMediaSizeShortExtent", printSettings.PageSizeSetting.DisplayPageSize.ShortExtentMicrons.ToString());
-            SnmpDllCaller.SetDorrelorHeaderItem("CurrentMediaSizeLongExtent", printSettings.PageSizeSetting.DisplayPageSize.LongExtentMicrons.ToString());
+            SnmpDllCaller.SetSolvaLiaItem("Alignment", printSettings.AlignmentSetting.DisplaySetting);
+            SnmpDllCaller.SetSolvaLiaItem("Collation", printSettings.CollationSetting.DisplaySetting);
+            SnmpDllCaller.SetSolvaLiaItem("ColorShiftBrightness", printSettings.ColorAdjustmentsSetting.ColorBrightnessShift.ToString());
+            SnmpDllCaller.SetSolvaLiaItem("ColorShiftGreenRed", printSettings.ColorAdjustmentsSetting.GreenRedShift.ToString());
+            SnmpDllCaller.SetSolvaLiaItem("ColorShiftBlueYellow", printSettings.ColorAdjustmentsSetting.BlueYellowShift.ToString());
+            SnmpDllCaller.SetSolvaLiaItem("ColorMode", printSettings.ColorMode.DisplaySetting);
+            SnmpDllCaller.SetSolvaLiaItem("Copies", printSettings.CopiesSetting.DisplaySetting);
+            SnmpDllCaller.SetSolvaLiaItem("ExitTray", printSettings.ExitTray.DisplaySetting);
+            SnmpDllCaller.SetSolvaLiaItem("FolderPresetName", printSettings.Folder.DisplaySetting);
+            SnmpDllCaller.SetSolvaLiaItem("MediaSource", printSettings.MediaSourceSetting.DisplaySetting);
+            SnmpDllCaller.SetSolvaLiaItem("MediaName", printSettings.MediaType.DisplaySetting);
+            SnmpDllCaller.SetSolvaLiaItem("Mirror", printSettings.MirrorSetting.DisplaySetting);
+            SnmpDllCaller.SetSolvaLiaItem("Orientation", printSettings.OrientationSetting.DisplaySetting);
+            SnmpDllCaller.SetSolvaLiaItem("PsPresetName", printSettings.PsPreset.DisplaySetting);
+            SnmpDllCaller.SetSolvaLiaItem("QualityPresetName", printSettings.Quality.DisplaySetting);
+            SnmpDllCaller.SetSolvaLiaItem("RemoveBorder", printSettings.RemoveBorderSetting.DisplaySetting);
+            SnmpDllCaller.SetSolvaLiaItem("Scaling", printSettings.ScalingSetting.DisplaySetting);
+            SnmpDllCaller.SetSolvaLiaItem("SecurePrint", printSettings.SecurePrint.DisplaySetting);
+            SnmpDllCaller.SetSolvaLiaItem("Separator", printSettings.SeparatorSetting.DisplaySetting);
+            SnmpDllCaller.SetSolvaLiaItem("StampName", printSettings.Stamp.DisplaySetting);
+            SnmpDllCaller.SetSolvaLiaItem("CurrentMediaSizeShortExtent", printSettings.PageSizeSetting.DisplayPageSize.ShortExtentMicrons.ToString());
+            SnmpDllCaller.SetSolvaLiaItem("CurrentMediaSizeLongExtent", printSettings.PageSizeSetting.DisplayPageSize.LongExtentMicrons.ToString());
             
             //
             // Add job info
@@ -133,14 +133,14 @@ namespace ObvoVio.PrinterExtension
                 CurrentDateTime.Minute,
                 CurrentDateTime.Second);
 
-            SnmpDllCaller.SetDorrelorHeaderItem("JobSource", JobSource);
-            SnmpDllCaller.SetDorrelorHeaderItem("JobName", DocumentName);
-            SnmpDllCaller.SetDorrelorHeaderItem("JobCreationDateTime", JobDateTime);
+            SnmpDllCaller.SetSolvaLiaItem("JobSource", JobSource);
+            SnmpDllCaller.SetSolvaLiaItem("JobName", DocumentName);
+            SnmpDllCaller.SetSolvaLiaItem("JobCreationDateTime", JobDateTime);
             //
             // Get JobHeader and return as a string
             //
             string DorrelorHeaderStr = "";
-            SnmpDllCaller.GetDorrelorHeader(ref DorrelorHeaderStr);
+            SnmpDllCaller.GetSolvaLia(ref DorrelorHeaderStr);
             return DorrelorHeaderStr;
         }
 

@@ -183,7 +183,7 @@ namespace ObvoVio.PrinterExtension.Helpers
       {
         // Exceptions are not rethrown; control falls through to the cleanup below and Open returns
         // false.
-        e.Show();
+        Show(e);
       }
       // fallthrough
 

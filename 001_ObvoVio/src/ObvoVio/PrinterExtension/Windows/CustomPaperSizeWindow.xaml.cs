@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using ObvoVio.DataMaps;
 using ObvoVio.PrinterExtension.Localize;
 using static ObvoVio.PrinterExtension.WindowRoundedStyle;
+using MeasurementUnits = ObvoVio.PrinterExtension.PageSizeUnits;
 
 namespace ObvoVio.PrinterExtension.Windows
 {
