@@ -71,6 +71,7 @@ namespace ObvoVio.PrinterExtension
                 UILanguageNativeName = startNative,
                 LanguageList = CultureManager.NativeNames
             };
+            dialog.TitleBar.SetTitleBarSettingsButtonClick(OnGearClickToOpenAdminWindow);
 
             bool settingsChanged = false;
             bool OkClosed = dialog.ShowDialog().Value;
@@ -273,6 +274,13 @@ namespace ObvoVio.PrinterExtension
             if (Context == Contexts.StandAlone)
                 dialog.TitleBar.SetTitleBarSettingsButtonClick(OnGearClickToSetIpAddress);
             dialog.ShowDialog();
+        }
+
+        private void OnGearClickToOpenAdminWindow(Object sender, object eventArgs)
+        {
+            DorrelorAdminWindow?.Close();
+            DorrelorAdminWindow = new Windows.AdminWindow(this) { WindowCenter = LayoutHelpers.CenterInScreenCoords(sender as FrameworkElement) };
+            DorrelorAdminWindow.Show();
         }
 
         private void OnGearClickToSetIpAddress(Object sender, object eventArgs)
