@@ -9,6 +9,9 @@ namespace PrinterExtensionLib
     [ComImport]
     public interface IPrintSchemaOption : IPrintSchemaDisplayableElement
     {
+        [DispId(10001)]
+        new object XmlNode { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.IUnknown)] get; }
+
         [DispId(10002)]
         string Name { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.BStr)] get; }
 
@@ -23,5 +26,10 @@ namespace PrinterExtensionLib
 
         [DispId(10202)]
         tagPrintSchemaConstrainedSetting Constrained { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+
+        [DispId(10203)]
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        object GetPropertyValue([In] [MarshalAs(UnmanagedType.BStr)] string bstrName, [In] [MarshalAs(UnmanagedType.BStr)] string bstrNamespaceUri);
     }
 }

@@ -9,6 +9,9 @@ namespace PrinterExtensionLib
     [ComImport]
     public interface IPrintSchemaPageImageableSize : IPrintSchemaElement
     {
+        [DispId(10001)]
+        new object XmlNode { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.IUnknown)] get; }
+
         [DispId(10002)]
         string Name { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.BStr)] get; }
 

@@ -9,6 +9,18 @@ namespace PrinterExtensionLib
     [TypeIdentifier]
     public interface IPrinterExtensionEventArgs : IPrinterExtensionContext
     {
+        [DispId(11801)]
+        new PrinterQueue PrinterQueue { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.Interface)] get; }
+
+        [DispId(11802)]
+        new IPrintSchemaTicket PrintSchemaTicket { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.Interface)] get; }
+
+        [DispId(11803)]
+        new IPrinterPropertyBag DriverProperties { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.Interface)] get; }
+
+        [DispId(11804)]
+        new IPrinterPropertyBag UserProperties { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.Interface)] get; }
+
         [DispId(12001)]
         string BidiNotification { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.BStr)] get; }
 

@@ -428,6 +428,11 @@ namespace ObvoVio.PrinterExtension
             catch (Exception ex) { }
 
             ShowProgress = false;
+
+            if (printerExtensionEventArgs != null)
+                printerExtensionEventArgs.Request.Cancel(1, "User canceled the operation");
+
+            CloseWindow();
         }
 
         /// <summary>

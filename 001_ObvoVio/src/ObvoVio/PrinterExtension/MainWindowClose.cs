@@ -339,14 +339,6 @@ namespace ObvoVio.PrinterExtension
             ValidationModalDialog.StartAsyncOperation(validateOperation);
         }
 
-        private void CancelRequestAndCloseWindow()
-        {
-            if (printerExtensionEventArgs != null)
-                printerExtensionEventArgs.Request.Cancel(1, "User canceled the operation");
-
-            CloseWindow();
-        }
-
         private void PrintTicketValidateCompleted(object sender, PrintSchemaAsyncOperationEventArgs e)
         {
             if (e.StatusHResult == 0x00040001)
