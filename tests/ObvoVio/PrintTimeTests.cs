@@ -30,6 +30,21 @@ namespace Tests.ObvoVio
             server.Flush();
         }
 
+        private static NamedPipeServerStream NewServer(out string name)
+        {
+            name = "ObvoVio-test-" + Guid.NewGuid().ToString("N");
+            return new NamedPipeServerStream(name, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+        }
+
+        private static ClientPipe Connect(NamedPipeServerStream server, string name)
+        {
+            var waiting = server.WaitForConnectionAsync();
+            var client = new ClientPipe(name);
+            Assert.True(client.Connect(5000));
+            Assert.True(waiting.Wait(5000));
+            return client;
+        }
+
         [Fact]
         public void SettingsArriveAsMessageGroupAndTheAnswerGoesBack()
         {
@@ -39,14 +54,9 @@ namespace Tests.ObvoVio
             string sent = "";
             Assert.True(SettingsMapCompressor.SaveToString(settings, ref sent));
 
-            string name = "ObvoVio-test-" + Guid.NewGuid().ToString("N");
-            using (var server = new NamedPipeServerStream(name, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous))
+            using (var server = NewServer(out string name))
             {
-                var waiting = server.WaitForConnectionAsync();
-                var client = new ClientPipe(name);
-                Assert.True(client.Connect(5000));
-                Assert.True(waiting.Wait(5000));
-
+                ClientPipe client = Connect(server, name);
                 Send(server, "<MessageGroupStart>1");
                 Assert.Equal("<Ack><MessageGroupStart>", Receive(server));
                 Send(server, sent);
@@ -72,14 +82,9 @@ namespace Tests.ObvoVio
         [Fact]
         public void ReadMessagesFailsWhenNoGroupEnds()
         {
-            string name = "ObvoVio-test-" + Guid.NewGuid().ToString("N");
-            using (var server = new NamedPipeServerStream(name, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous))
+            using (var server = NewServer(out string name))
             {
-                var waiting = server.WaitForConnectionAsync();
-                var client = new ClientPipe(name);
-                Assert.True(client.Connect(5000));
-                Assert.True(waiting.Wait(5000));
-
+                ClientPipe client = Connect(server, name);
                 Send(server, "<MessageGroupStart>1");
                 Assert.Equal("<Ack><MessageGroupStart>", Receive(server));
                 var messages = new List<string>();
