@@ -13,12 +13,13 @@
  *
  * Commands: Printer.Set.<address> (connects when the address is the file's Printer.IpAddress and
  * the community matches its Printer.SnmpCommunity, if it has one), Printer.Set.DorrelorDefaultPrinter,
- * Printer.Set.Null, SnmpCommunity.<name>, MacAddress.<mac>, Printers.Search.<maker> (makes the
+ * Printer.Set.Null, SnmpCommunity.<name>, Printers.Search.<maker> (makes the
  * file's Printers.N.* entries visible), SolvaLia.Set.<name>.<value> and SolvaLia.Get (the job
  * header built from the items set), Encrypt.<text> and Decrypt.<text> (a reversible encoding of
  * this stand-in's own), Error.<code>, Dorrelor.<type>.ValidateName.<name> and
  * Dorrelor.<type>.ValidatePassword.<password> (checked against the file's Dorrelor.<type>List.N
- * Name and Password), and Restart, Suspend, Dorrelor.Fetch.* and WindowNoPinToTaskBar.<hwnd>,
+ * Name and Password), and Restart, Suspend, MacAddress.<mac>, Dorrelor.Fetch.* and
+ * WindowNoPinToTaskBar.<hwnd>,
  * which are accepted. Any other key is looked up in the file; <list>.Count counts the entries
  * <list>.N.* and <list>.IndexOfName.<name> finds the N whose Name is <name>.
  */
@@ -35,7 +36,6 @@
 static int connected;
 static int searched;
 static char community[256] = "public";
-static char mac_address[256];
 static char validated_name[256];
 static char header_names[MAX_ITEMS][256];
 static char header_values[MAX_ITEMS][MAX_TEXT];
@@ -278,10 +278,6 @@ static int command(const char *key, char *result)
         snprintf(community, sizeof community, "%s", key + strlen("SnmpCommunity."));
         return 0;
     }
-    if (starts_with(key, "MacAddress.")) {
-        snprintf(mac_address, sizeof mac_address, "%s", key + strlen("MacAddress."));
-        return 0;
-    }
     if (starts_with(key, "Printers.Search.")) {
         searched = 1;
         return 0;
@@ -302,7 +298,7 @@ static int command(const char *key, char *result)
         snprintf(result, MAX_TEXT, "Printer library error %s", key + strlen("Error."));
         return 0;
     }
-    if (strcmp(key, "Restart") == 0 || strcmp(key, "Suspend") == 0 ||
+    if (strcmp(key, "Restart") == 0 || strcmp(key, "Suspend") == 0 || starts_with(key, "MacAddress.") ||
         starts_with(key, "Dorrelor.Fetch.") || starts_with(key, "WindowNoPinToTaskBar."))
         return 0;
     if (starts_with(key, "Dorrelor.") && (status = validate(key, result)) >= 0)
