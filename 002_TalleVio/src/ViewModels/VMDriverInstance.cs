@@ -769,7 +769,7 @@ namespace TalleVio.ViewModels
             SNMPPacket[SNMPIdx++] = 0x30;
             SNMPPacket[SNMPIdx++] = System.Convert.ToByte(6 + MIBlen);
             SNMPPacket[SNMPIdx++] = 0x30;
-            SNMPPacket[SNMPIdx++] = System.Convert.ToByte(6 + MIBlen);
+            SNMPPacket[SNMPIdx++] = System.Convert.ToByte(4 + MIBlen);
             //MIB object identifier  
             SNMPPacket[SNMPIdx++] = 06;  //ASN_OBJIDENTIFIER  
             // MIBlen is the arc count, used here as the encoded length of the id. For the id
@@ -799,6 +799,7 @@ namespace TalleVio.ViewModels
             // IPv6Only must be off before Bind, so that IPv4 replies arrive with IPv4-mapped IPv6
             // senders, which are converted where the address is stored.
             discoveryServer.SetSocketOption(SocketOptionLevel.IPv6, SocketOptionName.IPv6Only, false);
+            discoveryServer.EnableBroadcast = true;
             discoveryServer.Bind(discoveredEndPoint);
             byte[] iBuffer = new byte[1024];
 
@@ -968,17 +969,18 @@ private void ValidatePrinterName()
             }
             else
             {
-                // Manual mode clears the address. When nothing was discovered, it adds and selects
+                // Manual mode clears the address. When no printer is selected, it adds and selects
                 // an entry with a fixed model name and no address, giving ValidateManualIp and
                 // CanInstall an entry to use.
                 AutomaticInstallation = false;
                 ManualInstallation = true;
                 DnsHostname = string.Empty;
                 ManualIp = string.Empty;
-                if (Printers.Count == 0)
+                if (SelectedPrinter == null)
                 {
-                    Printers.Add(new FenroNixPrinter() { PrinterModel = "DORRELOR System K V4" });
-                    SelectedPrinter = Printers.First();
+                    FenroNixPrinter manualPrinter = new FenroNixPrinter() { PrinterModel = "DORRELOR System K V4" };
+                    Printers.Add(manualPrinter);
+                    SelectedPrinter = manualPrinter;
                 }
 
                 // ManualIp was just cleared, so this test always passes and the prompt is always
