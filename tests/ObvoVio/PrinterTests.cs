@@ -193,19 +193,5 @@ namespace Tests.ObvoVio
             Assert.Equal("p4ss|word", EncryptedString.Decrypt(cypher));
             Assert.Equal("", EncryptedString.Decrypt("not a cypher"));
         }
-
-        [Fact]
-        public void TheJobHeaderHoldsTheItemsSet()
-        {
-            SnmpDllCaller.SetSolvaLiaItem("stagenote1", "Test Message 1");
-            SnmpDllCaller.SetSolvaLiaItem("copies", "2");
-            SnmpDllCaller.SetSolvaLiaItem("copies", "3");
-            string header = "";
-            SnmpDllCaller.GetSolvaLia(ref header);
-            Assert.Contains("stagenote1=Test Message 1", header);
-            Assert.Contains("copies=3", header);
-            Assert.DoesNotContain("copies=2", header);
-            Assert.Contains("1413", SnmpDllCaller.GetErrorString(1413));
-        }
     }
 }

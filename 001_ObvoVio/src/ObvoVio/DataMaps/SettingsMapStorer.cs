@@ -58,12 +58,6 @@ namespace ObvoVio.DataMaps
                     }
                 }
 
-                // Without overwriteValues a value the ticket already holds is kept.
-                if (!overwriteValues && PrintTicketStreamHandler.GetParametertValue(printTicketName).Length > 0)
-                {
-                    return success;
-                }
-
                 if (!PrintTicketStreamHandler.SetParameterValue(printTicketName, immutablePrinterString))
                 {
                     success = false;

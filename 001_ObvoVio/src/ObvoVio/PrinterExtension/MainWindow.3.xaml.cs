@@ -402,6 +402,10 @@ namespace ObvoVio.PrinterExtension
                 await t;
             }
 
+            // Cancelled before the wait below, which is only for the printer fetch.
+            if (printerExtensionEventArgs != null)
+                printerExtensionEventArgs.Request.Cancel(1, "User canceled the operation");
+
             try
             {
                 // The Suspend call is queued on the dispatcher at Send priority, ahead of ordinary
@@ -428,9 +432,6 @@ namespace ObvoVio.PrinterExtension
             catch (Exception ex) { }
 
             ShowProgress = false;
-
-            if (printerExtensionEventArgs != null)
-                printerExtensionEventArgs.Request.Cancel(1, "User canceled the operation");
 
             CloseWindow();
         }

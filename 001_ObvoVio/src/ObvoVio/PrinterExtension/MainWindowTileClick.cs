@@ -164,7 +164,7 @@ namespace ObvoVio.PrinterExtension
                 BrightnessShift = setting.ColorBrightnessShift,
                 GreenRedShift = setting.GreenRedShift,
                 BlueYellowShift = setting.BlueYellowShift,
-                ShowColors = ColorModeSetting.IsColorPrinter
+                ShowColors = printSettings.ColorMode.DisplaySetting.Equals("Color", StringComparison.InvariantCultureIgnoreCase)
             };
             if (dialog.ShowDialog() != true)
                 return false;
