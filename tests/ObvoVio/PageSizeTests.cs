@@ -24,6 +24,14 @@ namespace Tests.ObvoVio
         }
 
         [Fact]
+        public void ASizeTakenFromTheListKeepsItsDisplayName()
+        {
+            var current = new PageSize("A3", 297000, 420000, PageSources.Unknown, "A3 (297 x 420 mm)");
+            current.SetEqual(new PageSize("Letter", 215900, 279400, PageSources.Unknown, "Letter (8.5 x 11 in)"));
+            Assert.Equal("Letter (8.5 x 11 in)", current.DisplayName);
+        }
+
+        [Fact]
         public void LookupBySizeAcceptsEitherOrderWithinTheTolerance()
         {
             Assert.Equal("A4", Sizes().PageSizeFromSize(new PageSize("", 297150, 209900), 200).Name);

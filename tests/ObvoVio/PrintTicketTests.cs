@@ -1,3 +1,5 @@
+using System.IO;
+using System.Text;
 using ObvoVio.Print_Ticket;
 using ObvoVio.PrintTicket;
 using Xunit;
@@ -35,6 +37,22 @@ namespace Tests.ObvoVio
             Load();
             Assert.True(PrintTicketStreamHandler.SetParameterValue("JobData1", "1|0|Settings|3|l|"));
             Assert.Equal("1|0|Settings|3|l|", PrintTicketStreamHandler.GetParametertValue("JobData1"));
+        }
+
+        /// <summary>Reads the default ticket and refuses every write.</summary>
+        private class ReadOnlyTicket : IPrintTicketStreamProvider
+        {
+            public Stream GetReadStream() { return new MemoryStream(Encoding.UTF8.GetBytes(DefaultPrintTicket.Ticket())); }
+            public Stream GetWriteStream() { return new MemoryStream(new byte[0], false); }
+            public void NotifyXmlChanged() { }
+        }
+
+        [Fact]
+        public void AWriteThatFailsIsReportedAsFailed()
+        {
+            PrintTicketStreamHandler.Initialize(new ReadOnlyTicket());
+            Assert.False(PrintTicketStreamHandler.SetParameterValue("JobData1", "1|0|Settings|3|l|"));
+            Assert.False(PrintTicketStreamHandler.SetSelectedOptionName("PageOrientation", "Landscape"));
         }
 
         [Fact]

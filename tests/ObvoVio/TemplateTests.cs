@@ -16,6 +16,7 @@ namespace Tests.ObvoVio
             var names = new List<string> { "Draft 10", "Draft 9", "Draft 2", "A" };
             names.Sort(comparer);
             Assert.Equal(new[] { "A", "Draft 2", "Draft 9", "Draft 10" }, names);
+            Assert.True(comparer.Compare("Scale 0.5 to 1.25", "Scale 0.5 to 1.3") < 0);
         }
     }
 }

@@ -506,6 +506,8 @@ namespace Milatec.Sort
                         {
                             Token = new StringToken { IsNumber = true, Str = Accumulator.Buffer };
                             Accumulator.Reset();
+                            // The number has ended, so a later separator belongs to the next one.
+                            LastDecimalSeparatorIndex = -1;
                             Accumulator.AddStringCharacter(Characters[Index]);
                             Index++;
                             return true;

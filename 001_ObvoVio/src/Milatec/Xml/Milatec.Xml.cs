@@ -47,7 +47,8 @@ namespace Milatec.Xml
                         for (int j = 0; j < indentCounter; j++)
                             oStr.Append(indent);
                         oStr.Append("<");
-                        if (c1 != '?')
+                        // Declarations, comments and DOCTYPE have no closing tag.
+                        if (c1 != '?' && c1 != '!')
                             ++indentCounter;
                     }
                 }
@@ -97,11 +98,12 @@ namespace Milatec.Xml
         /// <returns></returns>
         public static string RemoveXmlExcapedCharacters(string xmlstring)
         {
-            xmlstring = xmlstring.Replace("&amp;", "&");
             xmlstring = xmlstring.Replace("&lt;", "<");
             xmlstring = xmlstring.Replace("&gt;", ">");
             xmlstring = xmlstring.Replace("&quot;", "\"");
             xmlstring = xmlstring.Replace("&apos;", "'");
+            // Last, so that "&amp;lt;" becomes "&lt;" and not "<".
+            xmlstring = xmlstring.Replace("&amp;", "&");
             return xmlstring;
         }
 

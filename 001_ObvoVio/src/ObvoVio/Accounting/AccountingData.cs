@@ -462,9 +462,11 @@ namespace ObvoVio.Accounting
             name = name.Trim();
             if (name.Length < 1)
               return -1;
+            // A name is cached together with its password, so another password is checked again.
+            string nameAndPassword = name + "\n" + password;
             foreach (IndexedString idxStr in ValidatedNames)
             {
-              if (string.Compare(idxStr.Str, name, StringComparison.InvariantCulture) == 0)
+              if (string.Compare(idxStr.Str, nameAndPassword, StringComparison.InvariantCulture) == 0)
                 return idxStr.Index;
             }
 
@@ -480,7 +482,7 @@ namespace ObvoVio.Accounting
                 ValidatedOK = true;
             }
             if (ValidatedOK)
-              ValidatedNames.Add(new IndexedString(name, err));
+              ValidatedNames.Add(new IndexedString(nameAndPassword, err));
             if (ValidatedOK == false)
               return -1;
             return err;

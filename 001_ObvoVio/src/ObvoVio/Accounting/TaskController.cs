@@ -1,9 +1,9 @@
 /*
  * Runs a supplied Func<int> on a background task and signals through a manual-reset event when it
  * ends. Start sets StartedEvent, then launches an outer task that starts the function task, waits
- * for it, and sets CompletedEvent whatever the outcome. Reset cancels the current token source,
- * makes a new one, and clears both events so the next Start runs the function again. WaitTask
- * bundles Start with a bounded wait on CompletedEvent.
+ * for it, and sets CompletedEvent whatever the outcome, unless Reset has replaced its run. Reset
+ * cancels the current token source, makes a new one, and clears both events so the next Start runs
+ * the function again. WaitTask bundles Start with a bounded wait on CompletedEvent.
  */
 using System;
 using System.Threading;
@@ -63,10 +63,14 @@ namespace ObvoVio.Accounting
         
         public void Start()
         {
-            if (IsStarted)
-                return;
-            
-            StartedEvent.Set();
+            // The lock lets only one of several callers at once launch the function.
+            lock (StartedEvent)
+            {
+                if (IsStarted)
+                    return;
+                StartedEvent.Set();
+            }
+            CancellationTokenSource runCancelSource = TaskControllerCancelSource;
             
             // The token only stops the task if it is cancelled before the task starts; a running
             // function keeps running.
@@ -93,8 +97,10 @@ namespace ObvoVio.Accounting
                 }
                 catch (Exception)
                 { }
-                // Set after success, failure or cancellation, so waiters are always released.
-                this.CompletedEvent.Set();
+                // Set after success, failure or cancellation, so waiters are always released; a
+                // run that Reset replaced leaves the event to the new run.
+                if (runCancelSource == TaskControllerCancelSource)
+                    this.CompletedEvent.Set();
                 return 0;
             });
             ControllerTask.Start();
@@ -145,7 +151,9 @@ namespace ObvoVio.Accounting
             {
                 if (disposing)
                 {
-                    ControllerTask?.Dispose();
+                    // Only a finished task can be disposed.
+                    if (ControllerTask != null && ControllerTask.IsCompleted)
+                        ControllerTask.Dispose();
                     TaskControllerCancelSource.Dispose();
                     StartedEvent.Dispose();
                     CompletedEvent.Dispose();

@@ -123,7 +123,7 @@ namespace ObvoVio.DataMaps
          }
       }
 
-      public string ToString()
+      public override string ToString()
       {
          int maxKey = Int32.MinValue;
          int minKey = Int32.MaxValue;

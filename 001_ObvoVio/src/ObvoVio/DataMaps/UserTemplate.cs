@@ -62,7 +62,7 @@ namespace ObvoVio.DataMaps
 
         #endregion --------------------------------------------------
 
-        public string ToString()
+        public override string ToString()
         {
             StringBuilder SB = new StringBuilder();
             SB.Append(base.ToString());

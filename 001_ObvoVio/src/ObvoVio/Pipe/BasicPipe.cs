@@ -42,7 +42,7 @@ namespace ObvoVio.Pipe
     private readonly ManualResetEvent MessageGroupReceivedEvent = new ManualResetEvent(false);
     /// <summary>
     /// Filled by the read loop and copied out by ReadMessages on another thread once the group-end
-    /// marker has set the event.
+    /// marker has set the event; both lock it.
     /// </summary>
     private readonly List<string> MessageGroup = new List<string>();
     private int MessageGroupCount = 0;
@@ -172,9 +172,12 @@ namespace ObvoVio.Pipe
           try { MessageGroupCount = Convert.ToInt32(message.Substring("<MessageGroupStart>".Length)); }
           catch { MessageGroupCount = 99999; }
           // Clearing and resetting here means a new group replaces one that ReadMessages has not
-          // collected yet.
-          MessageGroup.Clear();
-          MessageGroupReceivedEvent.Reset();
+          // collected yet. The lock keeps ReadMessages from copying the list meanwhile.
+          lock (MessageGroup)
+          {
+            MessageGroup.Clear();
+            MessageGroupReceivedEvent.Reset();
+          }
           WriteStringAsync("<Ack><MessageGroupStart>");
         }
         else if (message.Length < "<MessageGroupEnd>".Length + 50 && message.IndexOf("<MessageGroupEnd>") == 0)
@@ -195,7 +198,8 @@ namespace ObvoVio.Pipe
             {
               if (message.Equals("<null>"))
                 message = "";
-              MessageGroup.Add(message);
+              lock (MessageGroup)
+                MessageGroup.Add(message);
             }
           }
           // The acknowledged index is the position of the message just stored, for example 0 for a
@@ -246,11 +250,14 @@ namespace ObvoVio.Pipe
         if (!WaitForEvent(MessageGroupReceivedEvent, TimeOutMs, CancelSource.Token))
           return false;
 
-        for (int loop = 0; loop < MessageGroup.Count; loop++)
-          Messages.Add(MessageGroup[loop]);
+        lock (MessageGroup)
+        {
+          for (int loop = 0; loop < MessageGroup.Count; loop++)
+            Messages.Add(MessageGroup[loop]);
 
-        // Resetting lets messages of the next group be stored again.
-        MessageGroupReceivedEvent.Reset();
+          // Resetting lets messages of the next group be stored again.
+          MessageGroupReceivedEvent.Reset();
+        }
 
         return true;
       }

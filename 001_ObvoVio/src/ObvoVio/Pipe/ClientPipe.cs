@@ -58,7 +58,7 @@ namespace ObvoVio.Pipe
       {
       }
 
-      if (ClientPipeStream.IsConnected)
+      if (ClientPipeStream != null && ClientPipeStream.IsConnected)
       {
         Ret = true;
 

@@ -46,7 +46,7 @@ namespace ObvoVio.PrintSetting
         public string UserTemplateSetting = "";
 
         // External user interface calls this
-        // Can change what the user sees, while the current and template values remain unchanged
+        // Reads and writes the value the user sees: the template value while a template is shown
         public virtual string DisplaySetting
         {
             get
@@ -62,7 +62,10 @@ namespace ObvoVio.PrintSetting
             }
             set
             {
-                CurrentSetting = value;
+                if (!ExcludeFromUserTemplate && TemplateMode.IsShow)
+                { UserTemplateSetting = value; }
+                else
+                { CurrentSetting = value; }
             }
         }
 

@@ -82,7 +82,10 @@ namespace ObvoVio.PrintSetting
             }
             set
             {
-                PasswordCurrentSetting = value;
+                if (!ExcludeFromUserTemplate && TemplateMode.IsShow)
+                { PasswordUserTemplateSetting = value; }
+                else
+                { PasswordCurrentSetting = value; }
             }
         }
 
@@ -108,7 +111,10 @@ namespace ObvoVio.PrintSetting
             }
             set
             {
-                OidCurrentSetting = value;
+                if (!ExcludeFromUserTemplate && TemplateMode.IsShow)
+                { OidUserTemplateSetting = value; }
+                else
+                { OidCurrentSetting = value; }
             }
         }
 
@@ -121,8 +127,10 @@ namespace ObvoVio.PrintSetting
             {
                 return;
             }
-            if (template.GetString(DataName, out UserTemplateSetting))
+            string tempor;
+            if (template.GetString(DataName, out tempor))
             {
+                UserTemplateSetting = tempor;
                 PasswordUserTemplateSetting = template.GetString(PasswordDataName);
                 OidUserTemplateSetting = template.GetInt(OidDataName, 0);
             }

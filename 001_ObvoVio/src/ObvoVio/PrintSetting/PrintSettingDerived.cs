@@ -45,7 +45,7 @@ namespace ObvoVio.PrintSetting
                     double vd;
                     try
                     {
-                        vd = Convert.ToDouble(version);
+                        vd = Convert.ToDouble(version, System.Globalization.CultureInfo.InvariantCulture);
                     }
                     catch (Exception)
                     {
@@ -573,7 +573,7 @@ namespace ObvoVio.PrintSetting
                 }
 
                 int tableIndex = DllTableIndex;
-                if (tableIndex > 0
+                if (tableIndex >= 0
                     && tableIndex < ColorBrightnessShiftData.Count
                     )
                 {
@@ -596,7 +596,7 @@ namespace ObvoVio.PrintSetting
                 }
 
                 int tableIndex = DllTableIndex;
-                if (tableIndex > 0
+                if (tableIndex >= 0
                     && tableIndex < GreenRedShifttData.Count
                     )
                 {
@@ -619,7 +619,7 @@ namespace ObvoVio.PrintSetting
                 }
 
                 int tableIndex = DllTableIndex;
-                if (tableIndex > 0
+                if (tableIndex >= 0
                     && tableIndex < BlueYellowShiftData.Count
                     )
                 {

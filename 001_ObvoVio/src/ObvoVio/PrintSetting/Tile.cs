@@ -147,7 +147,7 @@ namespace ObvoVio.PrintSetting
             }
             get
             {
-                if (TitleLabel != null) return TitleLabel.Content.ToString();
+                if (TitleLabel != null) return TitleLabel.Content?.ToString() ?? "";
                 return "";
             }
         }

@@ -228,9 +228,10 @@ namespace ObvoVio.PrintTicket
                 {
                     return null;
                 }
-                Stream readPrintTicketStream = PrintTicketStreamProvider.GetReadStream();
-                rootElement = XElement.Load(readPrintTicketStream);
-                readPrintTicketStream.Close();
+                using (Stream readPrintTicketStream = PrintTicketStreamProvider.GetReadStream())
+                {
+                    rootElement = XElement.Load(readPrintTicketStream);
+                }
             }
             catch(Exception e)
             {
@@ -239,48 +240,54 @@ namespace ObvoVio.PrintTicket
             return rootElement;
         }
 
-        public static void SaveRootElement(ref XElement? rootElement)
+        /// <summary>Returns false when the ticket could not be written.</summary>
+        public static bool SaveRootElement(ref XElement? rootElement)
         {
             if (rootElement == null)
             {
-                return;
+                return false;
             }
             try
             {
                 if (PrintTicketStreamProvider == null)
                 {
-                    return;
+                    return false;
                 }
-                Stream writePrintTicketStream = PrintTicketStreamProvider.GetWriteStream();
-                rootElement.Save(writePrintTicketStream);
-                writePrintTicketStream.Close();
+                using (Stream writePrintTicketStream = PrintTicketStreamProvider.GetWriteStream())
+                {
+                    rootElement.Save(writePrintTicketStream);
+                }
                 PrintTicketStreamProvider.NotifyXmlChanged();
+                return true;
             }
             catch(Exception e)
             {
-                // Do nothing
+                return false;
             }
         }
 
-        public static void SaveRootElementNOCHANGE(ref XElement? rootElement)
+        /// <summary>Returns false when the ticket could not be written.</summary>
+        public static bool SaveRootElementNOCHANGE(ref XElement? rootElement)
         {
             if (rootElement == null)
             {
-                return;
+                return false;
             }
             try
             {
                 if (PrintTicketStreamProvider == null)
                 {
-                    return;
+                    return false;
                 }
-                Stream writePrintTicketStream = PrintTicketStreamProvider.GetWriteStream();
-                rootElement.Save(writePrintTicketStream);
-                writePrintTicketStream.Close();
+                using (Stream writePrintTicketStream = PrintTicketStreamProvider.GetWriteStream())
+                {
+                    rootElement.Save(writePrintTicketStream);
+                }
+                return true;
             }
             catch(Exception e)
             {
-                // Do nothing
+                return false;
             }
         }
 
@@ -317,7 +324,7 @@ namespace ObvoVio.PrintTicket
             bool success = PrintTicketSchemaElementHandler.SetParameterInitValue(rootElement, parameterName, value);
             if (success)
             {
-                SaveRootElement(ref rootElement);
+                success = SaveRootElement(ref rootElement);
             }
 
             return success;
@@ -360,7 +367,7 @@ namespace ObvoVio.PrintTicket
             bool success = PrintTicketSchemaElementHandler.SetOptionName(rootElement, featureName, newOptionName, prefix);
             if (success)
             {
-                SaveRootElement(ref rootElement);
+                success = SaveRootElement(ref rootElement);
             }
             return success;
         }
@@ -375,7 +382,7 @@ namespace ObvoVio.PrintTicket
             bool success = PrintTicketSchemaElementHandler.SetOptionName(rootElement, featureName, newOptionName, prefix);
             if (success)
             {
-                SaveRootElementNOCHANGE(ref rootElement);
+                success = SaveRootElementNOCHANGE(ref rootElement);
             }
             return success;
         }

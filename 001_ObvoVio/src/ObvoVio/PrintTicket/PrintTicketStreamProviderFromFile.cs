@@ -62,13 +62,14 @@ namespace ObvoVio.PrintTicket
                 PrintTicketStreamProviderFromFile.CreateFolder();
                 // The folder is created first because FileStream does not create missing
                 // directories. FileMode.Create truncates any existing file.
-                FileStream fileStream = new FileStream("C:/BelsaVia/LocalPrintTicket.xml", FileMode.Create, FileAccess.Write);
-                // CopyTo starts at the current position, so the stream is rewound to write the
-                // whole ticket.
-                this.PrintTicketStream.Seek(0L, SeekOrigin.Begin);
-                this.PrintTicketStream.CopyTo((Stream)fileStream);
-                fileStream.Flush();
-                fileStream.Close();
+                using (FileStream fileStream = new FileStream("C:/BelsaVia/LocalPrintTicket.xml", FileMode.Create, FileAccess.Write))
+                {
+                    // CopyTo starts at the current position, so the stream is rewound to write the
+                    // whole ticket.
+                    this.PrintTicketStream.Seek(0L, SeekOrigin.Begin);
+                    this.PrintTicketStream.CopyTo((Stream)fileStream);
+                    fileStream.Flush();
+                }
             }
             catch (Exception ex)
             {

@@ -328,13 +328,13 @@ namespace ObvoVio.Print_Ticket
 				if (predefinedPageSize != null)
 				{
 					// Sets print ticket media size from it.
-					PrintTicketFeatureHandler.SetSelectedOptionName("PageMediaSize", predefinedPageSize.Name);
+					SavePrintTicketSchemaItem("PageMediaSize", predefinedPageSize.Name);
 				}
 				else
 				{
 					// If the size is not convertible into a standard size, send it to the printer as
 					// custom page size. This set of options is part of the standard schema.
-					PrintTicketFeatureHandler.SetSelectedOptionName("PageMediaSize", "PSCustomMediaSize");
+					SavePrintTicketSchemaItem("PageMediaSize", "PSCustomMediaSize");
 
 					// set the psf:ParameterInit modifiers to reflect this setting.
 					uint widthMicrons = currentPageSize.ShortExtentMicrons;

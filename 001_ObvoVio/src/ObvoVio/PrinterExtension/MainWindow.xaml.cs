@@ -521,6 +521,7 @@ namespace ObvoVio.PrinterExtension
             TonerLevelsLabel.Content = CultureManager.Get(StringIds.Tile_Toner_Header).ToUpper();
 
             TonerLevelBlack.Text = "";
+            TonerLevelBlackOnly.Text = "";
             TonerLevelCyan.Text = "";
             TonerLevelMagenta.Text = "";
             TonerLevelYellow.Text = "";
@@ -540,7 +541,7 @@ namespace ObvoVio.PrinterExtension
                 {
                     CMYKTonerGrid.Visibility = Visibility.Collapsed;
                     BlackOnlyTonerGrid.Visibility = Visibility.Visible;
-                    TonerLevelBlackOnly.Text = printerProperties.TonerData.TonerLevel("Black");
+                    TonerLevelBlackOnly.Text = printerProperties.TonerData.TonerLevel("K");
                 }
             }
         }

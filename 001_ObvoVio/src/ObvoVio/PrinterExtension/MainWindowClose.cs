@@ -341,7 +341,8 @@ namespace ObvoVio.PrinterExtension
 
         private void PrintTicketValidateCompleted(object sender, PrintSchemaAsyncOperationEventArgs e)
         {
-            if (e.StatusHResult == 0x00040001)
+            // S_PT_NO_CONFLICT or S_PT_CONFLICT_RESOLVED: the validated ticket is committed.
+            if (e.StatusHResult == 0x00040001 || e.StatusHResult == 0x00040002)
             {
                 Dispatcher.Invoke(new Action(() => CommitPrintTicketAsync(e.Ticket)));
                 return;

@@ -429,6 +429,8 @@ namespace ObvoVio.PrinterExtension
 
         private async void GetPrinterData_Async()
         {
+            // A restart cancels this run's token and replaces the field, so the run keeps its own.
+            CancellationToken token = GetPrinterData_CancelSource.Token;
             try
             {
                 int Status = 0;
@@ -478,7 +480,7 @@ namespace ObvoVio.PrinterExtension
                                                                                     printerConnection.SnmpCommunity,
                                                                                     ref printerConnection.MacAddress);
                             },
-                            GetPrinterData_CancelSource.Token);
+                            token);
                             task.Start();
                             Status = await task;
 
@@ -499,7 +501,7 @@ namespace ObvoVio.PrinterExtension
                             ConnectionStatus = PrinterConnectionStatus.NoConnection;
                         }
 
-                        if (GetPrinterData_CancelSource.Token.IsCancellationRequested)
+                        if (token.IsCancellationRequested)
                         {
                             ConnectionStatus = PrinterConnectionStatus.NoConnection;
                         }
@@ -515,11 +517,11 @@ namespace ObvoVio.PrinterExtension
                                 {
                                     return ObvoVio.Snmp.SnmpDllCaller.FetchDataForPreferencesUserInterface();
                                 },
-                                GetPrinterData_CancelSource.Token);
+                                token);
                                 task.Start();
                                 Status = await task;
 
-                                if (GetPrinterData_CancelSource.Token.IsCancellationRequested)
+                                if (token.IsCancellationRequested)
                                 {
                                     ConnectionStatus = PrinterConnectionStatus.NoConnection;
                                 }
@@ -545,7 +547,7 @@ namespace ObvoVio.PrinterExtension
                                         {
                                             return AccountingData.FetchAccountingStartup(UserOids, ProjOids, DeptOids);
                                         },
-                                        GetPrinterData_CancelSource.Token);
+                                        token);
                                         task2.Start();
                                         Status = await task2;
                                     }
@@ -569,7 +571,7 @@ namespace ObvoVio.PrinterExtension
                     }
                 }
 
-                if (GetPrinterData_CancelSource.Token.IsCancellationRequested)
+                if (token.IsCancellationRequested)
                 {
                     ConnectionStatus = PrinterConnectionStatus.NoConnection;
                 }
@@ -604,17 +606,17 @@ namespace ObvoVio.PrinterExtension
                     //
                     if (ConnectionStatus == PrinterConnectionStatus.Connected)
                     {
-                        if (!GetPrinterData_CancelSource.Token.IsCancellationRequested)
+                        if (!token.IsCancellationRequested)
                         {
                             AccountingData.FetchUserListTaskController.Start();
                         }
 
-                        if (!GetPrinterData_CancelSource.Token.IsCancellationRequested)
+                        if (!token.IsCancellationRequested)
                         {
                             AccountingData.FetchProjectListTaskController.Start();
                         }
 
-                        if (!GetPrinterData_CancelSource.Token.IsCancellationRequested)
+                        if (!token.IsCancellationRequested)
                         {
                             AccountingData.FetchDepartmentListTaskController.Start();
                         }

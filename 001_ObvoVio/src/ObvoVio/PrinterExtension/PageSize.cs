@@ -35,6 +35,7 @@ namespace ObvoVio.PrinterExtension {
             ShortExtentMicrons = ps.ShortExtentMicrons;
             LongExtentMicrons = ps.LongExtentMicrons;
             Source = ps.Source;
+            DisplayName = ps.DisplayName;
             EnforceOrder();
         }
 

@@ -13,6 +13,7 @@ namespace ObvoVio.PrinterExtension {
         private const string DllKey = "Dorrelor.Media.Size";
         private static PageSizeList _PrinterPageSizeList;
         private static PageSizeList _ServerPageSizeList;
+        private static String _ServerPageSizeListServerName;   // the server that list was read from
 
         private static PageSize Create(Lib.Adapters.PrintSchemaOption option) {
             if (option.InteropOption is PrinterExtensionLib.IPrintSchemaPageMediaSizeOption
@@ -146,7 +147,8 @@ namespace ObvoVio.PrinterExtension {
 
         public static PageSizeList ServerPageSizeList( String ServerName ) {
 
-            if( _ServerPageSizeList == null ) {
+            if( _ServerPageSizeList == null || _ServerPageSizeListServerName != ServerName ) {
+                _ServerPageSizeListServerName = ServerName;
                 try {
                     _ServerPageSizeList = new PageSizeList();
 

@@ -394,6 +394,7 @@ namespace ObvoVio.PrinterInfo
 					if (nForms < 0)
 					{
 						error = new Win32Exception(Marshal.GetLastWin32Error()).Message + "[" + printerName + ": " + formNameBuffer + "]";
+						Marshal.FreeHGlobal(pFN);
 						return listPapersines;
 					}
 
@@ -422,6 +423,7 @@ namespace ObvoVio.PrinterInfo
 						if (nForms < 0)
 						{
 							error = new Win32Exception(Marshal.GetLastWin32Error()).Message + "[" + printerName + ": " + formNameBuffer + "]";
+							Marshal.FreeHGlobal(pFN);
 							return listPapersines;
 						}
 
@@ -448,6 +450,7 @@ namespace ObvoVio.PrinterInfo
 						if (nForms < 0)
 						{
 							error = new Win32Exception(Marshal.GetLastWin32Error()).Message + "[" + printerName + ": " + formNameBuffer + "]";
+							Marshal.FreeHGlobal(pFN);
 							return listPapersines;
 						}
 

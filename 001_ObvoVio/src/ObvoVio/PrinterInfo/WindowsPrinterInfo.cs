@@ -97,6 +97,7 @@ namespace ObvoVio.PrinterInfo
 			Printer.Info = null;
 			Printer.ClientSideRenderingIsAllowed = true;
 			Port.Info = null;
+			DevMode.Info = null;
 
 			if (String.IsNullOrWhiteSpace(printerQueueName))
 			{
@@ -125,6 +126,7 @@ namespace ObvoVio.PrinterInfo
 			Printer.Info = null;
 			Printer.ClientSideRenderingIsAllowed = true;
 			Port.Info = null;
+			DevMode.Info = null;
 			var pBuffer = IntPtr.Zero;
 			if (printerHandle == IntPtr.Zero)
 			{

@@ -96,7 +96,7 @@ namespace ObvoVio.PrinterInfo
 					ManagementObjectSearcher oObjectSearch1 = new ManagementObjectSearcher(oManagementScope, oSelectQuery);
 					ManagementObjectCollection oObjectCollection1 = oObjectSearch1.Get();
 
-					rv += $"\nPort: {temp.ToString()}";
+					rv += $"\nPort: {temp}";
 					foreach (ManagementObject oItem1 in oObjectCollection1)
 					{
 						rv += EnumerateProperties(oItem1);

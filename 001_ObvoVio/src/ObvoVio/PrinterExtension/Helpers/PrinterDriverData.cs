@@ -57,8 +57,8 @@ namespace ObvoVio.PrinterExtension.Helpers
     {
       StringBuilder s = new StringBuilder();
       s.Append("PrinterDriverData:");
-      s.AppendFormat("\n\t PrinterName: " + this.PrinterName);
-      s.AppendFormat("\n\t Access: " + this.Access.ToString());
+      s.Append("\n\t PrinterName: " + this.PrinterName);
+      s.Append("\n\t Access: " + this.Access.ToString());
       s.AppendFormat("\n\t PrinterHandle: {0}", this.PrinterHandle.ToString("x"));
       return s.ToString();
     }
@@ -157,7 +157,7 @@ namespace ObvoVio.PrinterExtension.Helpers
           NativeMethods.PRINTER_DEFAULTS defaults = new NativeMethods.PRINTER_DEFAULTS();
           NativeMethods.PRINTER_OPTIONS options = new NativeMethods.PRINTER_OPTIONS();
           {
-            options.dwFlags = 2;
+            options.dwFlags = 1;
             // see:
             // http://msdn.microsoft.com/en-us/library/windows/desktop/dd183898.aspx
             // PRINTER_OPTION_NO_CACHE,

@@ -108,6 +108,7 @@ namespace ObvoVio.PrinterExtension.Localize
                     if (matchCultures.Count < 1)
                     {
                         InstallCulture(DefaultCulture);
+                        return;
                     }
 
                     if (matchCultures.Count == 1)

@@ -279,6 +279,7 @@ namespace ObvoVio.PrinterExtension.Windows
         private void SendBackSpace()
         {
             NativeMethods.keybd_event(0x08, 0, 0x0001, UIntPtr.Zero);
+            NativeMethods.keybd_event(0x08, 0, 0x0001 | 0x0002, UIntPtr.Zero);   // key up
         }
     }
 }

@@ -182,6 +182,7 @@ namespace ObvoVio.PrinterExtension.Windows
         private void SendBackSpace()
         {
             NativeMethods.keybd_event(0x08, 0x00, 1, UIntPtr.Zero);
+            NativeMethods.keybd_event(0x08, 0x00, 1 | 2, UIntPtr.Zero);   // key up
         }
 
         private void OnSourceInitialized(object sender, EventArgs e)

@@ -126,6 +126,7 @@ namespace ObvoVio.PrinterExtension.Windows
           CurrentString = "";
           e.Handled = true;
           SpecialPasswordCloseWindow(sender, false);
+          return true;
         }
         specialPasswordIndex++;
         if (specialPasswordIndex == SpecialPassword.Length)
@@ -133,6 +134,7 @@ namespace ObvoVio.PrinterExtension.Windows
           CurrentString = newString;
           e.Handled = true;
           SpecialPasswordCloseWindow(sender, true);
+          return true;
         }
       }
       CurrentString = newString;
@@ -276,6 +278,7 @@ namespace ObvoVio.PrinterExtension.Windows
     private void SendBackSpace()
     {
       NativeMethods.keybd_event(0x08, 0, 1, System.UIntPtr.Zero);
+      NativeMethods.keybd_event(0x08, 0, 1 | 2, System.UIntPtr.Zero);   // key up
     }
 
     private void SetPasswordCursor(int count = -1)
@@ -288,7 +291,9 @@ namespace ObvoVio.PrinterExtension.Windows
       for (int i = 0; i < count; i++)
       {
         NativeMethods.keybd_event(0x27, 0, 1, System.UIntPtr.Zero);   // send arrow-right
+        NativeMethods.keybd_event(0x27, 0, 1 | 2, System.UIntPtr.Zero);   // and its key up
         NativeMethods.keybd_event(0x26, 0, 1, System.UIntPtr.Zero);   // send arrow-up
+        NativeMethods.keybd_event(0x26, 0, 1 | 2, System.UIntPtr.Zero);   // and its key up
       }
     }
     

@@ -670,13 +670,15 @@ namespace ObvoVio.PrinterExtension.Windows
         { Console.Beep(786, 100); }
 
         /// <summary>
-        /// Injects a keyboard event through the native keybd_event call; TextBox_Changed calls this
+        /// Injects a Backspace press and release through keybd_event; TextBox_Changed calls this
         /// whenever the text fails its character or separator checks.
         /// </summary>
         private void SendBackSpace()
         {
             NativeMethods.keybd_event(8, 0,
                                       1, (UIntPtr)0);
+            NativeMethods.keybd_event(8, 0,
+                                      1 | 2, (UIntPtr)0);   // key up
         }
 
         /// <summary>

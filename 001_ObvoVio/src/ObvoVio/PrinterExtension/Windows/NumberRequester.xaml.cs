@@ -367,9 +367,10 @@ namespace ObvoVio.PrinterExtension.Windows
 
         void SendBackSpace()
         {
-            // Sends a Backspace key event through keybd_event, the way this dialog removes a
-            // rejected character.
+            // Sends a Backspace key press and release through keybd_event, the way this dialog
+            // removes a rejected character.
             NativeMethods.keybd_event(0x08, 0x00, 0x0001, UIntPtr.Zero);
+            NativeMethods.keybd_event(0x08, 0x00, 0x0001 | 0x0002, UIntPtr.Zero);
         }
 
         private void OnSourceInitialized(object sender, EventArgs e)

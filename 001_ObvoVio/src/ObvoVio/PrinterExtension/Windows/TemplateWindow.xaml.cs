@@ -368,9 +368,9 @@ namespace ObvoVio.PrinterExtension.Windows
                 listView.Focus();
 
             }
-            catch
+            catch (Exception ex)
             {
-
+                MilatecExceptionHandler.Show(ex);
             }
 
         }
