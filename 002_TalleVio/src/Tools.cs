@@ -239,8 +239,9 @@ namespace TalleVio
                                         // so no new port is added while the old one still exists.
                                         if (NativeMethods.XcvDataW(monitorHandle, "DeletePort", deleteData, (uint)portDataSize, out outputData, 0, out pcbNeeded, out pStatus) == 0)
                                         {
-                                            NativeMethods.ClosePrinter(monitorHandle); throw new Exception();
+                                            NativeMethods.ClosePrinter(monitorHandle); Marshal.FreeHGlobal(addr); Marshal.FreeHGlobal(deleteData); throw new Exception();
                                         }
+                                        NativeMethods.ClosePrinter(monitorHandle);
                                     }
                                 }
                                 offset = (IntPtr)(offset.ToInt64() + Marshal.SizeOf(typeof(NativeMethods.PortInfo)));
@@ -267,9 +268,11 @@ namespace TalleVio
                             if (NativeMethods.XcvDataW(monitorHandle, "AddPort", pData, systemPortData.cbSize, out outputData, 0, out pcbNeeded, out pStatus) == 0 || pStatus != 0)
                             {
                                 NativeMethods.ClosePrinter(monitorHandle);
+                                Marshal.FreeHGlobal(pData);
                                 throw new Exception();
                             }
                             NativeMethods.ClosePrinter(monitorHandle);
+                            Marshal.FreeHGlobal(pData);
                         }
                         else
                         {
@@ -421,9 +424,9 @@ namespace TalleVio
                 // the awaited task.
                 if (await Task.Run(() =>
                 {
-                    PrintServer Server = new PrintServer();
-                    PrintQueue printQueue = Server.GetPrintQueue(PrinterName);
-                    return printQueue.IsPublished;
+                    using (PrintServer Server = new PrintServer())
+                    using (PrintQueue printQueue = Server.GetPrintQueue(PrinterName))
+                        return printQueue.IsPublished;
                 }))
                 {
                     return true;
@@ -449,9 +452,9 @@ namespace TalleVio
                     {
                         // Both the server and the queue are opened with administrative access,
                         // which Purge needs to delete every job and not only the caller's own.
-                        PrintServer psNew = new PrintServer(PrintSystemDesiredAccess.AdministrateServer);
-                        PrintQueue pqOnServer = new PrintQueue(psNew, PrinterName, PrintSystemDesiredAccess.AdministratePrinter);
-                        pqOnServer.Purge();
+                        using (PrintServer psNew = new PrintServer(PrintSystemDesiredAccess.AdministrateServer))
+                        using (PrintQueue pqOnServer = new PrintQueue(psNew, PrinterName, PrintSystemDesiredAccess.AdministratePrinter))
+                            pqOnServer.Purge();
                     });
                     return true;
                 }
@@ -555,11 +558,11 @@ namespace TalleVio
                             // Loop through Templates
                             for (int i = 1; i < 11; i++)
                             {
-                                // Each value name is "T0" plus i, giving T01 through T09 and then
-                                // T010 for i = 10. This first call passes no buffer and size 0
+                                // Each value name is "T" plus i in two digits, giving T01 through
+                                // T10. This first call passes no buffer and size 0
                                 // only to learn the byte size in pcbNeededEx; a nonzero size means
                                 // the value exists.
-                                NativeMethods.GetPrinterDataEx(pPrinter, @"PrinterDriverData\UITemplates", "T0" + i.ToString(), out _, null, 0, out uint pcbNeededEx);
+                                NativeMethods.GetPrinterDataEx(pPrinter, @"PrinterDriverData\UITemplates", "T" + i.ToString("D2"), out _, null, 0, out uint pcbNeededEx);
                                 if (pcbNeededEx > 0)
                                 {
                                     // Read the template data.
@@ -567,7 +570,7 @@ namespace TalleVio
                                     // The builder is emptied and sized from the reported byte
                                     // count before the second call writes the value into it.
                                     strDataOutput.Capacity = (int)pcbNeededEx;
-                                    NativeMethods.GetPrinterDataEx(pPrinter, @"PrinterDriverData\UITemplates", "T0" + i.ToString(), out _, strDataOutput, pcbNeededEx, out pcbNeededEx);
+                                    NativeMethods.GetPrinterDataEx(pPrinter, @"PrinterDriverData\UITemplates", "T" + i.ToString("D2"), out _, strDataOutput, pcbNeededEx, out pcbNeededEx);
                                     templateData.Add(strDataOutput.ToString());
                                 }
                             }

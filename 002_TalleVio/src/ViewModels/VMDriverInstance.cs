@@ -60,14 +60,14 @@ namespace TalleVio.ViewModels
         /// </value>
         public ObservableCollection<FenroNixPrinter> Printers
         {
-            // Every read builds a new collection sorted by the address string, stores it in
-            // _printers and returns it, without raising a change notification. Sorting is by text,
-            // so an address ending in .10 comes before one ending in .9. An Add on the returned
-            // collection is kept, because that same instance is stored and the next read copies
-            // it.
+            // Every read sorts the collection in place by the address string and returns it, so
+            // the view keeps the instance it is bound to. Sorting is by text, so an address
+            // ending in .10 comes before one ending in .9.
             get
             {
-                _printers = new ObservableCollection<FenroNixPrinter>(_printers.OrderBy(i => i.PrinterIpAddress));
+                List<FenroNixPrinter> sorted = _printers.OrderBy(i => i.PrinterIpAddress).ToList();
+                for (int index = 0; index < sorted.Count; index++)
+                    if (_printers[index] != sorted[index]) { _printers.Move(_printers.IndexOf(sorted[index]), index); }
                 return _printers;
             }
             set
@@ -108,12 +108,14 @@ namespace TalleVio.ViewModels
                 RaisePropertyChanged(SelectedPrinterPropertyName);
                 // The reverse lookup runs on the thread pool. It resolves the captured value while
                 // the null check reads the field, and an exception from GetHostEntry only faults
-                // the discarded task, leaving DnsHostname empty.
+                // the discarded task, leaving DnsHostname empty. A lookup that ends after another
+                // printer was selected is dropped.
                 var _ = Task.Run(() =>
                 {
                     if (_selectedPrinter != null)
                     {
-                        DnsHostname = Dns.GetHostEntry(value.PrinterIpAddress).HostName;
+                        string hostName = Dns.GetHostEntry(value.PrinterIpAddress).HostName;
+                        if (_selectedPrinter == value) { DnsHostname = hostName; }
                     }
                 });
 
@@ -294,7 +296,7 @@ namespace TalleVio.ViewModels
 
         /// <summary>
         /// True while DoInstallation runs, which makes CanInstall return false; it is set back to
-        /// false only at the end of the success path.
+        /// false when the run ends, whether it succeeded or failed.
         /// </summary>
         private bool _installing = false;
 
@@ -498,7 +500,7 @@ namespace TalleVio.ViewModels
         {
             // Progress runs 10, then 20 (only with existing queues), 30 through 70, then 80 plus
             // per-queue steps, then 100. Each failure shows a message box, sets Status to the
-            // failure text and returns.
+            // failure text, clears Installing so the install can be retried, and returns.
             Installing = true;
             Progress = 10;
             // Existing queues are emptied and removed before the driver is installed; with none,
@@ -517,6 +519,7 @@ namespace TalleVio.ViewModels
                     {
                         dialogService.ShowMessageBox(localQueue.Name + " " + Resources.ResourceManager.GetString("PrinterIsPublished", System.Globalization.CultureInfo.CurrentUICulture), Resources.ResourceManager.GetString("Failure"));
                         Status = Resources.ResourceManager.GetString("Failure", System.Globalization.CultureInfo.CurrentUICulture);
+                        Installing = false;
                         return;
                     }
                     // Forms listed in Constants.PrinterForms are removed before the queue, and
@@ -527,6 +530,7 @@ namespace TalleVio.ViewModels
                     {
                         dialogService.ShowMessageBox(localQueue.Name + " " + Resources.ResourceManager.GetString("DriverPrepUpdateFailure", System.Globalization.CultureInfo.CurrentUICulture), Resources.ResourceManager.GetString("Failure"));
                         Status = Resources.ResourceManager.GetString("Failure", System.Globalization.CultureInfo.CurrentUICulture);
+                        Installing = false;
                         return;
                     }
                     
@@ -540,6 +544,7 @@ namespace TalleVio.ViewModels
 
                     dialogService.ShowMessageBox( Resources.ResourceManager.GetString("DriverPrepUpdateFailure", System.Globalization.CultureInfo.CurrentUICulture), Resources.ResourceManager.GetString("Failure"));
                     Status = Resources.ResourceManager.GetString("Failure", System.Globalization.CultureInfo.CurrentUICulture);
+                    Installing = false;
                     return;
                 }
                 
@@ -553,6 +558,7 @@ namespace TalleVio.ViewModels
 
                 dialogService.ShowMessageBox(Resources.ResourceManager.GetString("ExtractFilesFailure", System.Globalization.CultureInfo.CurrentUICulture), Resources.ResourceManager.GetString("Failure"));
                 Status = Resources.ResourceManager.GetString("Failure", System.Globalization.CultureInfo.CurrentUICulture);
+                Installing = false;
                 return;
             }
 
@@ -568,6 +574,7 @@ namespace TalleVio.ViewModels
 
                     dialogService.ShowMessageBox(Resources.ResourceManager.GetString("PortCreationFailure", System.Globalization.CultureInfo.CurrentUICulture), Resources.ResourceManager.GetString("Failure"));
                     Status = Resources.ResourceManager.GetString("Failure", System.Globalization.CultureInfo.CurrentUICulture);
+                    Installing = false;
                     return;
 
                 }
@@ -583,12 +590,14 @@ namespace TalleVio.ViewModels
             {
                 dialogService.ShowMessageBox(Resources.ResourceManager.GetString("DriverInstallFailure", System.Globalization.CultureInfo.CurrentUICulture)+" "+Constants.DriverName,   Resources.ResourceManager.GetString("Failure"));
                 Status = Resources.ResourceManager.GetString("Failure", System.Globalization.CultureInfo.CurrentUICulture);
+                Installing = false;
                 return;
             }
             if(!await PrinterDriverOperations .InstallSystemKPrinterDriverAsync(DriverFile))
             {
                 dialogService.ShowMessageBox(Resources.ResourceManager.GetString("DriverInstallFailure", System.Globalization.CultureInfo.CurrentUICulture)+" "+ Constants.DriverName, Resources.ResourceManager.GetString("Failure"));
                 Status = Resources.ResourceManager.GetString("Failure", System.Globalization.CultureInfo.CurrentUICulture);
+                Installing = false;
                 return;
             }
 
@@ -606,6 +615,7 @@ namespace TalleVio.ViewModels
                 {
                     dialogService.ShowMessageBox(Resources.ResourceManager.GetString("PrinterInstallFailure", System.Globalization.CultureInfo.CurrentUICulture)+" " + SelectedPrinter1.Name, Resources.ResourceManager.GetString("Failure"));
                     Status = Resources.ResourceManager.GetString("Failure", System.Globalization.CultureInfo.CurrentUICulture);
+                    Installing = false;
                     return;
                 }
               
@@ -617,6 +627,7 @@ namespace TalleVio.ViewModels
                 {
                     dialogService.ShowMessageBox(Resources.ResourceManager.GetString("PrinterInstallFailure", System.Globalization.CultureInfo.CurrentUICulture)+" " + SelectedPrinter.PrinterModel, Resources.ResourceManager.GetString("Failure"));
                     Status = Resources.ResourceManager.GetString("Failure", System.Globalization.CultureInfo.CurrentUICulture);
+                    Installing = false;
                     return;
                 }
                 
@@ -636,13 +647,12 @@ namespace TalleVio.ViewModels
                     {
                         dialogService.ShowMessageBox(Resources.ResourceManager.GetString("PrinterInstallFailure", System.Globalization.CultureInfo.CurrentUICulture) + " " + localQueue1.Name, Resources.ResourceManager.GetString("Failure"));
                         Status = Resources.ResourceManager.GetString("Failure", System.Globalization.CultureInfo.CurrentUICulture);
+                        Installing = false;
                         return;
                     }
                    
-                    // Math.Round rounds half to even. With 10 queues, 10 / 20.0 = 0.5 rounds to 0
-                    // and progress stays at 80; with 12 queues, 0.6 rounds to 1 per recreated
-                    // queue.
-                    Progress += (int)Math.Round(LocalQueues.Count / 20.0);
+                    // The 20 points from 80 to 100 are shared among the queues, in whole points.
+                    Progress += (int)Math.Round(20.0 / LocalQueues.Count);
                 }
             }
             Status = Resources.ResourceManager.GetString("Success", System.Globalization.CultureInfo.CurrentUICulture); 
@@ -654,8 +664,7 @@ namespace TalleVio.ViewModels
 
         /// <summary>
         /// Sends the same request first to the IPv6 multicast group and then to the IPv4 broadcast
-        /// address. Both sends share one try, so if the first throws, the second is skipped and the
-        /// error is only logged.
+        /// address. Each send has its own try, so a failed one is logged and the other still goes.
         /// </summary>
         private void SendBroadcasts()
         {
@@ -666,7 +675,13 @@ namespace TalleVio.ViewModels
             try
             {
                 discoveryServer.SendTo(CreateRequest("get", "public", "1.3.6.1.4.1.2699.1.2.1.2.1.1.3.1"), v6Multicast);
-
+            }
+            catch (Exception ex)
+            {
+                Tools.WriteLogEntry("Send Broadcasts: " + ex.Message);
+            }
+            try
+            {
                 discoveryServer.SendTo(CreateRequest("get", "public", "1.3.6.1.4.1.2699.1.2.1.2.1.1.3.1"), v4Broadcast);
             }
             catch (Exception ex)
@@ -679,8 +694,8 @@ namespace TalleVio.ViewModels
         /// <summary>
         /// Builds the request in a 1024-byte buffer. The object id arcs are encoded into MIBid
         /// first, then the headers, community, request fields and encoded id are written at
-        /// SNMPIdx, which advances one byte per write. The whole buffer is returned, not only the
-        /// SNMPIdx bytes written, so SendTo sends all 1024 bytes.
+        /// SNMPIdx, which advances one byte per write. Only the SNMPIdx bytes written are returned
+        /// and sent.
         /// </summary>
         private byte[] CreateRequest(string request, string community, string mibstring)
         {
@@ -785,6 +800,7 @@ namespace TalleVio.ViewModels
             //terminator  
             SNMPPacket[SNMPIdx++] = 05;
             SNMPPacket[SNMPIdx++] = 0x00;
+            Array.Resize(ref SNMPPacket, SNMPIdx);
             return SNMPPacket;
         }
 
@@ -860,15 +876,19 @@ namespace TalleVio.ViewModels
                             continue;
                         }
                         // IPv4 senders, arriving as IPv4-mapped IPv6, are stored in dotted IPv4
-                        // form, and IPv6 senders lose any '%' scope suffix. No existing entry is
-                        // checked, so a printer answering both sends, or several discovery rounds,
-                        // is added more than once.
+                        // form, and IPv6 senders lose any '%' scope suffix. An address already
+                        // listed, from another send or an earlier round, is not added again.
                         IPAddress senderAddress = ((IPEndPoint)discoveredEndPoint).Address;
                         string senderText = senderAddress.ToString();
                         int scopeIndex = senderText.LastIndexOf('%');
+                        string printerAddress = senderAddress.IsIPv4MappedToIPv6 ? senderAddress.MapToIPv4().ToString() : (scopeIndex >= 0 ? senderText.Remove(scopeIndex) : senderText);
                         // The window's list is bound to this collection, so the add runs on its
                         // dispatcher thread.
-                        System.Windows.Application.Current.Dispatcher.Invoke(() => _printers.Add(new FenroNixPrinter() { PrinterIpAddress = senderAddress.IsIPv4MappedToIPv6 ? senderAddress.MapToIPv4().ToString() : (scopeIndex >= 0 ? senderText.Remove(scopeIndex) : senderText), PrinterModel = "DORRELOR " + modelFields[1] }));
+                        System.Windows.Application.Current.Dispatcher.Invoke(() =>
+                        {
+                            if (!_printers.Any(p => p.PrinterIpAddress == printerAddress))
+                                _printers.Add(new FenroNixPrinter() { PrinterIpAddress = printerAddress, PrinterModel = "DORRELOR " + modelFields[1] });
+                        });
                     }
                 }
             });
@@ -998,8 +1018,7 @@ private void ValidatePrinterName()
         /// <summary>
         /// Automatic mode needs no warning, no install running, and a selected printer with an
         /// address. Manual mode needs no prompt, no install running, a typed address and a selected
-        /// model name, and it reads SelectedPrinter without a null check. With neither flag set, it
-        /// returns false.
+        /// printer with a model name. With neither flag set, it returns false.
         /// </summary>
         private bool CanInstall()
         {
@@ -1021,6 +1040,7 @@ private void ValidatePrinterName()
                 if (string.IsNullOrWhiteSpace(PleaseEnterText)
                     && !Installing
                     && !string.IsNullOrWhiteSpace(ManualIp)
+                    && SelectedPrinter != null
                     && !string.IsNullOrWhiteSpace(SelectedPrinter.PrinterModel)
                    )
                 { return true; }
