@@ -369,9 +369,10 @@ namespace ObvoVio.PrinterExtension
             catch (Exception ex)
             {
                 // The status and progress are reset on failure too, so the window does not stay in
-                // the Searching state.
+                // the Searching state, and the error is shown.
                 ShowProgress = false;
                 ConnectionStatus = PrinterConnectionStatus.None;
+                MilatecExceptionHandler.Show(ex);
             }
         }
 

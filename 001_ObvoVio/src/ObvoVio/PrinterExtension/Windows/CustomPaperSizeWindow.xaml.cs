@@ -52,6 +52,7 @@ namespace ObvoVio.PrinterExtension.Windows
             ShowDialog();
             if (DialogResult == true)
             {
+                PageSizeHelper.EnforceOrder(ref MicronsA, ref MicronsB);
                 ShortExtent = MicronsA;
                 LongExtent = MicronsB;
                 if ((ShortExtent != oldA) || (LongExtent != oldB))
