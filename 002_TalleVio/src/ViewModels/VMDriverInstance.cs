@@ -807,8 +807,8 @@ namespace TalleVio.ViewModels
 
         /// <summary>
         /// Opens the shared socket for both IPv4 and IPv6 replies and starts an endless background
-        /// receive loop. The loop never closes the socket, and an exception from ReceiveFrom ends
-        /// it inside the discarded task.
+        /// receive loop. The loop never closes the socket; a socket error from ReceiveFrom is logged
+        /// and the loop waits for the next reply.
         /// </summary>
         private void DoPrinterDiscovery()
         {
@@ -824,7 +824,16 @@ namespace TalleVio.ViewModels
             {
                 while (true)
                 {
-                    int received = discoveryServer.ReceiveFrom(iBuffer, ref discoveredEndPoint);
+                    int received;
+                    try
+                    {
+                        received = discoveryServer.ReceiveFrom(iBuffer, ref discoveredEndPoint);
+                    }
+                    catch (SocketException ex)
+                    {
+                        Tools.WriteLogEntry("DoPrinterDiscovery: " + ex.Message);
+                        continue;
+                    }
                     Console.WriteLine(discoveredEndPoint.ToString());
 
                     // Reads the reply at fixed offsets and takes each length as one byte. Byte 6

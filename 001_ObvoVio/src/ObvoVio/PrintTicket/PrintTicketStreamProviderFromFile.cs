@@ -73,6 +73,7 @@ namespace ObvoVio.PrintTicket
             }
             catch (Exception ex)
             {
+                Milatec.Log.MilatecExceptionHandler.Show(ex);
             }
         }
 

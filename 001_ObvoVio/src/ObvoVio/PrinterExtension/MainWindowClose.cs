@@ -590,7 +590,7 @@ namespace ObvoVio.PrinterExtension
                             count++;
                         }
                     }
-                    catch (Exception) { }
+                    catch (Exception ex) { PrinterInfoWindow.AppendText("\n" + ex.Message, Colors.DarkRed); }
 
                     try
                     {
@@ -608,7 +608,7 @@ namespace ObvoVio.PrinterExtension
                             count++;
                         }
                     }
-                    catch (Exception) { }
+                    catch (Exception ex) { PrinterInfoWindow.AppendText("\n" + ex.Message, Colors.DarkRed); }
 
                     PrinterInfoWindow.textBoxFlowDocument.PageWidth = 10000;
 

@@ -55,7 +55,8 @@ namespace ObvoVio.PrinterExtension {
                         }
                     }
                 }
-                catch( Exception ) {
+                catch( Exception exc ) {
+                    MilatecExceptionHandler.Show( exc );
                 }
 
                 if (_CapabilitiesPageSizeList == null) {

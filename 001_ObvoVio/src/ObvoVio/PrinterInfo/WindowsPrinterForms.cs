@@ -221,6 +221,12 @@ namespace ObvoVio.PrinterInfo
 			}
 			catch (Exception)
 			{
+				// The error goes to the caller, so a failure is not taken for a printer without forms.
+				if (hFormPtr != IntPtr.Zero)
+				{
+					NativeMethods.ClosePrinter(hFormPtr);
+				}
+				throw;
 			}
 			if (hFormPtr != IntPtr.Zero)
 
@@ -350,6 +356,12 @@ namespace ObvoVio.PrinterInfo
 			}
 			catch (Exception)
 			{
+				// The error goes to the caller, so a failure is not taken for a printer without forms.
+				if (hFormPtr != IntPtr.Zero)
+				{
+					NativeMethods.ClosePrinter(hFormPtr);
+				}
+				throw;
 			}
 			if (hFormPtr != IntPtr.Zero)
 			{
@@ -471,6 +483,8 @@ namespace ObvoVio.PrinterInfo
 			}
 			catch (Exception)
 			{
+				// The error goes to the caller, so a partly read list is not taken for the whole.
+				throw;
 			}
 
 			return listPapersines;

@@ -22,8 +22,8 @@ namespace ObvoVio.PrinterInfo
 			oSelectQuery.QueryString = "SELECT * FROM Win32_Printer " + "WHERE Name = '" + EscapeWql(sPrinterName) + "'";
 
 			// Run the query
-			ManagementObjectSearcher oObjectSearch = new ManagementObjectSearcher(oManagementScope, oSelectQuery);
-			ManagementObjectCollection oObjectCollection = oObjectSearch.Get();
+			using ManagementObjectSearcher oObjectSearch = new ManagementObjectSearcher(oManagementScope, oSelectQuery);
+			using ManagementObjectCollection oObjectCollection = oObjectSearch.Get();
 
 			foreach (ManagementObject oItem in oObjectCollection)
 			{
@@ -47,8 +47,8 @@ namespace ObvoVio.PrinterInfo
 			oSelectQuery.QueryString = "SELECT * FROM Win32_TCPIPPrinterPort " + "where Name LIKE '" + EscapeWql(PortName) + "'";
 
 			// Run the query
-			ManagementObjectSearcher oObjectSearch = new ManagementObjectSearcher(oManagementScope, oSelectQuery);
-			ManagementObjectCollection oObjectCollection = oObjectSearch.Get();
+			using ManagementObjectSearcher oObjectSearch = new ManagementObjectSearcher(oManagementScope, oSelectQuery);
+			using ManagementObjectCollection oObjectCollection = oObjectSearch.Get();
 
 
 			foreach (ManagementObject oItem in oObjectCollection)
@@ -79,8 +79,8 @@ namespace ObvoVio.PrinterInfo
 				oSelectQuery.QueryString = "SELECT * FROM Win32_Printer " + "WHERE Name = '" + EscapeWql(sPrinterName) + "'";
 
 				// Run the query
-				ManagementObjectSearcher oObjectSearch = new ManagementObjectSearcher(oManagementScope, oSelectQuery);
-				ManagementObjectCollection oObjectCollection = oObjectSearch.Get();
+				using ManagementObjectSearcher oObjectSearch = new ManagementObjectSearcher(oManagementScope, oSelectQuery);
+				using ManagementObjectCollection oObjectCollection = oObjectSearch.Get();
 
 
 				foreach (ManagementObject oItem in oObjectCollection)
@@ -93,8 +93,8 @@ namespace ObvoVio.PrinterInfo
 					var temp = oItem.Properties["PortName"].Value;
 
 					oSelectQuery.QueryString = "SELECT * FROM Win32_TCPIPPrinterPort " + "where Name LIKE '" + EscapeWql(temp == null ? null : temp.ToString()) + "'";
-					ManagementObjectSearcher oObjectSearch1 = new ManagementObjectSearcher(oManagementScope, oSelectQuery);
-					ManagementObjectCollection oObjectCollection1 = oObjectSearch1.Get();
+					using ManagementObjectSearcher oObjectSearch1 = new ManagementObjectSearcher(oManagementScope, oSelectQuery);
+					using ManagementObjectCollection oObjectCollection1 = oObjectSearch1.Get();
 
 					rv += $"\nPort: {temp}";
 					foreach (ManagementObject oItem1 in oObjectCollection1)
