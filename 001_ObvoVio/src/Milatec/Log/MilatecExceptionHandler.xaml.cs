@@ -132,18 +132,18 @@ namespace Milatec.Log
         {
             try
             {
-                var ecua = new Run() { Foreground = new SolidColorBrush(color) };
+                var run = new Run() { Foreground = new SolidColorBrush(color) };
                 text = text.Replace("\t", "    ");
                 if (IsFirstLine)
                 {
-                    ecua.Text = text.TrimStart(new char[] { '\n' });
+                    run.Text = text.TrimStart(new char[] { '\n' });
                 }
                 else
                 {
-                    ecua.Text = text;
+                    run.Text = text;
                 }
                 var paragraph = (Paragraph)textBox.Document.ContentEnd.GetAdjacentElement(LogicalDirection.Backward);
-                paragraph.Inlines.Add(ecua);
+                paragraph.Inlines.Add(run);
                 textBox.ScrollToEnd();
                 IsFirstLine = false;
             }

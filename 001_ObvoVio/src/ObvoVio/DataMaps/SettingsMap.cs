@@ -508,8 +508,8 @@ namespace ObvoVio.DataMaps
          // Prepare result lists
          List<int> same = new List<int>();
          List<int> different = new List<int>();
-         List<int> theronly = new List<int>();
-         List<int> nobbleonly = new List<int>();
+         List<int> aOnly = new List<int>();
+         List<int> bOnly = new List<int>();
 
          // Compare all settings within the range of keys.
          for (int i = minKey; i <= maxKey; i++)
@@ -521,11 +521,11 @@ namespace ObvoVio.DataMaps
             // sort the results
             if (aValueFound && !bValueFound)
             {
-               theronly.Add(i);
+               aOnly.Add(i);
             }
             else if (bValueFound && !aValueFound)
             {
-               nobbleonly.Add(i);
+               bOnly.Add(i);
             }
             else if (aValueFound && bValueFound)
             {
@@ -566,8 +566,8 @@ namespace ObvoVio.DataMaps
 
 
          // Show only a not in b:
-         sb.Append("\n\tOnly in A: " + theronly.Count.ToString());
-         foreach (int i in theronly)
+         sb.Append("\n\tOnly in A: " + aOnly.Count.ToString());
+         foreach (int i in aOnly)
          {
             settingsMapA.Get(i, out string aValue);
             sb.Append("\n\t\t");
@@ -580,8 +580,8 @@ namespace ObvoVio.DataMaps
 
 
          // Show only b not in a:
-         sb.Append("\n\tOnly in B: " + nobbleonly.Count.ToString());
-         foreach (int i in nobbleonly)
+         sb.Append("\n\tOnly in B: " + bOnly.Count.ToString());
+         foreach (int i in bOnly)
          {
             settingsMapB.Get(i, out string bValue);
             sb.Append("\n\t\t");

@@ -507,7 +507,7 @@ namespace ObvoVio.PrintSetting
 
         bool ShiftDataIsAquired;
         readonly List<int> ColorBrightnessShiftData = new List<int>();
-        readonly List<int> GreenRedShifttData = new List<int>();
+        readonly List<int> GreenRedShiftData = new List<int>();
         readonly List<int> BlueYellowShiftData = new List<int>();
 
         public override void ResetOptions()
@@ -531,7 +531,7 @@ namespace ObvoVio.PrintSetting
             string key;
 
             ColorBrightnessShiftData.Clear();
-            GreenRedShifttData.Clear();
+            GreenRedShiftData.Clear();
             BlueYellowShiftData.Clear();
 
             int optionsCount = IndexedOptions.Count;
@@ -549,7 +549,7 @@ namespace ObvoVio.PrintSetting
                 value = 0;
                 key = string.Format("{0}.{1}.GreenRedShift", DllKey, i);
                 _ = SnmpDllCaller.Call(key, ref value);
-                GreenRedShifttData.Add(value);
+                GreenRedShiftData.Add(value);
             }
 
             for (int i = 0; i < optionsCount; i++)
@@ -597,10 +597,10 @@ namespace ObvoVio.PrintSetting
 
                 int tableIndex = DllTableIndex;
                 if (tableIndex >= 0
-                    && tableIndex < GreenRedShifttData.Count
+                    && tableIndex < GreenRedShiftData.Count
                     )
                 {
-                    return GreenRedShifttData[tableIndex];
+                    return GreenRedShiftData[tableIndex];
                 }
                 else
                 {

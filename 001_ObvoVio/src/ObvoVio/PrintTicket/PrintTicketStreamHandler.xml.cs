@@ -445,8 +445,8 @@ namespace ObvoVio.PrintTicket
             private void SplitString(string str, out string prefix, out int finalInteger)
             {
                 char[] chararray = str.ToCharArray();
-                List<char> list = new List<char>();
-                List<char> list2 = new List<char>();
+                List<char> prefixList = new List<char>();
+                List<char> digitList = new List<char>();
                 int length = str.Length;
                 int i = length - 1;
                 // copy in the digits
@@ -454,7 +454,7 @@ namespace ObvoVio.PrintTicket
                 {
                     if (Char.IsDigit(chararray[i]))
                     {
-                        list2.Insert(0, chararray[i]);
+                        digitList.Insert(0, chararray[i]);
                         i--;
                     }
                     else
@@ -466,24 +466,24 @@ namespace ObvoVio.PrintTicket
                 while (i >= 0)
                 {
                     {
-                        list.Insert(0, chararray[i]);
+                        prefixList.Insert(0, chararray[i]);
                         i--;
                     }
                 }
 
-                char[] derp1 = new char[list.Count];
-                for (i = 0; i < list.Count; ++i)
+                char[] prefixChars = new char[prefixList.Count];
+                for (i = 0; i < prefixList.Count; ++i)
                 {
-                    derp1[i] = list[i];
+                    prefixChars[i] = prefixList[i];
                 }
-                prefix = new string(derp1);
+                prefix = new string(prefixChars);
 
-                char[] derp = new char[list2.Count];
-                for (i = 0; i < list2.Count; ++i)
+                char[] digitChars = new char[digitList.Count];
+                for (i = 0; i < digitList.Count; ++i)
                 {
-                    derp[i] = list2[i];
+                    digitChars[i] = digitList[i];
                 }
-                string digitstr = new string(derp);
+                string digitstr = new string(digitChars);
 
                 try
                 {

@@ -21,18 +21,18 @@ namespace ObvoVio.PrintTicket
         {
             // CreateDirectory does nothing if the folder already exists, so it can run before
             // every save.
-            Directory.CreateDirectory("C:/BelsaVia");
+            Directory.CreateDirectory(_Folder);
         }
 
         public PrintTicketStreamProviderFromFile()
         {
             try
             {
-                Stream stream1 = (Stream)new FileStream("C:/BelsaVia/LocalPrintTicket.xml", FileMode.Open, FileAccess.Read);
-                long length = stream1.Length;
+                Stream fileStream = new FileStream(_filepath, FileMode.Open, FileAccess.Read);
+                long length = fileStream.Length;
                 this.PrintTicketStream = new PerpetualMemoryStream((int)(length * 2L));
-                stream1.CopyTo((Stream)this.PrintTicketStream);
-                stream1.Close();
+                fileStream.CopyTo(this.PrintTicketStream);
+                fileStream.Close();
                 // Returning here skips the default. Any exception while opening or copying the
                 // file falls through to the default ticket below.
                 return;
@@ -42,13 +42,13 @@ namespace ObvoVio.PrintTicket
             }
             try
             {
-                Stream stream2 = (Stream)new MemoryStream(Encoding.UTF8.GetBytes(DefaultPrintTicket.Ticket()));
-                long length = stream2.Length;
+                Stream defaultStream = new MemoryStream(Encoding.UTF8.GetBytes(DefaultPrintTicket.Ticket()));
+                long length = defaultStream.Length;
                 // Uses the same doubling as the file path, so a 3,000-byte default reserves 6,000
                 // bytes.
                 this.PrintTicketStream = new PerpetualMemoryStream((int)(length * 2L));
-                stream2.CopyTo((Stream)this.PrintTicketStream);
-                stream2.Close();
+                defaultStream.CopyTo(this.PrintTicketStream);
+                defaultStream.Close();
             }
             catch (Exception ex)
             {
@@ -62,12 +62,12 @@ namespace ObvoVio.PrintTicket
                 PrintTicketStreamProviderFromFile.CreateFolder();
                 // The folder is created first because FileStream does not create missing
                 // directories. FileMode.Create truncates any existing file.
-                using (FileStream fileStream = new FileStream("C:/BelsaVia/LocalPrintTicket.xml", FileMode.Create, FileAccess.Write))
+                using (FileStream fileStream = new FileStream(_filepath, FileMode.Create, FileAccess.Write))
                 {
                     // CopyTo starts at the current position, so the stream is rewound to write the
                     // whole ticket.
                     this.PrintTicketStream.Seek(0L, SeekOrigin.Begin);
-                    this.PrintTicketStream.CopyTo((Stream)fileStream);
+                    this.PrintTicketStream.CopyTo(fileStream);
                     fileStream.Flush();
                 }
             }
@@ -80,13 +80,13 @@ namespace ObvoVio.PrintTicket
         Stream IPrintTicketStreamProvider.GetReadStream()
         {
             this.PrintTicketStream.Seek(0L, SeekOrigin.Begin);
-            return (Stream)this.PrintTicketStream;
+            return this.PrintTicketStream;
         }
 
         Stream IPrintTicketStreamProvider.GetWriteStream()
         {
             this.PrintTicketStream.Seek(0L, SeekOrigin.Begin);
-            return (Stream)this.PrintTicketStream;
+            return this.PrintTicketStream;
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace ObvoVio.PrintTicket
             if (this.PrintTicketStream == null)
                 return "";
             this.PrintTicketStream.Seek(0L, SeekOrigin.Begin);
-            return new StreamReader((Stream)this.PrintTicketStream).ReadToEnd();
+            return new StreamReader(this.PrintTicketStream).ReadToEnd();
         }
 
         public void Dispose()
@@ -115,7 +115,7 @@ namespace ObvoVio.PrintTicket
             if (!disposing || this.PrintTicketStream == null)
                 return;
             this.PrintTicketStream.Dispose();
-            this.PrintTicketStream = (PerpetualMemoryStream)null;
+            this.PrintTicketStream = null;
         }
     }
 }

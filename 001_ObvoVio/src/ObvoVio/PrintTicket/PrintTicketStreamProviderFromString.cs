@@ -18,12 +18,12 @@ namespace ObvoVio.PrintTicket
             try
             {
                 byte[] bytes = Encoding.UTF8.GetBytes(printTicketString);
-                Stream stream = (Stream)new MemoryStream(bytes);
+                Stream stream = new MemoryStream(bytes);
                 long length = stream.Length;
                 // The capacity is twice the UTF-8 byte count, so a 100-byte ticket reserves 200
                 // bytes and leaves room for a longer rewrite.
                 this.PrintTicketStream = new PerpetualMemoryStream((int)(length * 2L));
-                stream.CopyTo((Stream)this.PrintTicketStream);
+                stream.CopyTo(this.PrintTicketStream);
                 stream.Close();
             }
             catch (Exception ex)
@@ -34,7 +34,7 @@ namespace ObvoVio.PrintTicket
         Stream IPrintTicketStreamProvider.GetReadStream()
         {
             this.PrintTicketStream.Seek(0L, SeekOrigin.Begin);
-            return (Stream)this.PrintTicketStream;
+            return this.PrintTicketStream;
         }
 
         Stream IPrintTicketStreamProvider.GetWriteStream()
@@ -42,7 +42,7 @@ namespace ObvoVio.PrintTicket
             // This is the same object that GetReadStream returns, so writes overwrite the ticket's
             // bytes from the start onward.
             this.PrintTicketStream.Seek(0L, SeekOrigin.Begin);
-            return (Stream)this.PrintTicketStream;
+            return this.PrintTicketStream;
         }
 
         void IPrintTicketStreamProvider.NotifyXmlChanged()
@@ -56,7 +56,7 @@ namespace ObvoVio.PrintTicket
             this.PrintTicketStream.Seek(0L, SeekOrigin.Begin);
             // The reader is not disposed, because disposing a StreamReader also closes the stream
             // it wraps.
-            return new StreamReader((Stream)this.PrintTicketStream).ReadToEnd();
+            return new StreamReader(this.PrintTicketStream).ReadToEnd();
         }
 
         public void Dispose()
@@ -72,7 +72,7 @@ namespace ObvoVio.PrintTicket
             this.PrintTicketStream.Dispose();
             // With the field cleared, a second Dispose does nothing and GetPrintTicketString
             // returns an empty string.
-            this.PrintTicketStream = (PerpetualMemoryStream)null;
+            this.PrintTicketStream = null;
         }
     }
 }
