@@ -342,7 +342,7 @@ namespace ObvoVio.PrinterExtension
         private void PrintTicketValidateCompleted(object sender, PrintSchemaAsyncOperationEventArgs e)
         {
             // S_PT_NO_CONFLICT or S_PT_CONFLICT_RESOLVED: the validated ticket is committed.
-            if (e.StatusHResult == 0x00040001 || e.StatusHResult == 0x00040002)
+            if (e.StatusHResult == (int)HRESULT.S_PT_NO_CONFLICT || e.StatusHResult == 0x00040002)
             {
                 Dispatcher.Invoke(new Action(() => CommitPrintTicketAsync(e.Ticket)));
                 return;
