@@ -610,10 +610,10 @@ namespace TalleVio.ViewModels
             // printer's address as port and no share.
             if (LocalQueues.Any(x => x.Name.ToUpperInvariant() == SelectedPrinter.PrinterModel.ToUpperInvariant()))
             {
-                var SelectedPrinter1 = LocalQueues.Where(x => x.Name.ToUpperInvariant() == SelectedPrinter.PrinterModel.ToUpperInvariant()).Single();
-                if (!await PrinterDriverOperations .InstallSystemKPrinterAsync(SelectedPrinter1.Name, SelectedPrinter1.QueuePort.Name, string.IsNullOrWhiteSpace (SelectedPrinter1.ShareName) ? null : SelectedPrinter1.ShareName, true))                
+                var selectedQueue = LocalQueues.Where(x => x.Name.ToUpperInvariant() == SelectedPrinter.PrinterModel.ToUpperInvariant()).Single();
+                if (!await PrinterDriverOperations .InstallSystemKPrinterAsync(selectedQueue.Name, selectedQueue.QueuePort.Name, string.IsNullOrWhiteSpace (selectedQueue.ShareName) ? null : selectedQueue.ShareName, true))                
                 {
-                    dialogService.ShowMessageBox(Resources.ResourceManager.GetString("PrinterInstallFailure", System.Globalization.CultureInfo.CurrentUICulture)+" " + SelectedPrinter1.Name, Resources.ResourceManager.GetString("Failure"));
+                    dialogService.ShowMessageBox(Resources.ResourceManager.GetString("PrinterInstallFailure", System.Globalization.CultureInfo.CurrentUICulture)+" " + selectedQueue.Name, Resources.ResourceManager.GetString("Failure"));
                     Status = Resources.ResourceManager.GetString("Failure", System.Globalization.CultureInfo.CurrentUICulture);
                     Installing = false;
                     return;
@@ -640,12 +640,12 @@ namespace TalleVio.ViewModels
             {
                 Status = Resources.ResourceManager.GetString("Status70", System.Globalization.CultureInfo.CurrentUICulture);
                 Progress = 80;
-                foreach (var localQueue1 in LocalQueues.Where(x => x.Name.ToUpperInvariant() != SelectedPrinter.PrinterModel.ToUpperInvariant()))
+                foreach (var localQueue in LocalQueues.Where(x => x.Name.ToUpperInvariant() != SelectedPrinter.PrinterModel.ToUpperInvariant()))
                 {
                    
-                    if (!await PrinterDriverOperations.InstallSystemKPrinterAsync(localQueue1.Name, localQueue1.QueuePort.Name, string.IsNullOrWhiteSpace(localQueue1.ShareName) ? null : localQueue1.ShareName, true))
+                    if (!await PrinterDriverOperations.InstallSystemKPrinterAsync(localQueue.Name, localQueue.QueuePort.Name, string.IsNullOrWhiteSpace(localQueue.ShareName) ? null : localQueue.ShareName, true))
                     {
-                        dialogService.ShowMessageBox(Resources.ResourceManager.GetString("PrinterInstallFailure", System.Globalization.CultureInfo.CurrentUICulture) + " " + localQueue1.Name, Resources.ResourceManager.GetString("Failure"));
+                        dialogService.ShowMessageBox(Resources.ResourceManager.GetString("PrinterInstallFailure", System.Globalization.CultureInfo.CurrentUICulture) + " " + localQueue.Name, Resources.ResourceManager.GetString("Failure"));
                         Status = Resources.ResourceManager.GetString("Failure", System.Globalization.CultureInfo.CurrentUICulture);
                         Installing = false;
                         return;
@@ -970,7 +970,7 @@ private void ValidatePrinterName()
             // mode brings back the prompt, and any other text passes without a message.
             if (!string.IsNullOrWhiteSpace(ManualIp) && ManualInstallation && System.Net.IPAddress.TryParse(ManualIp, out ipAddress) == true)
             {
-                var task1 = Task.Run(new Action(() =>
+                Task.Run(new Action(() =>
                 {
                     DnsHostname = Dns.GetHostEntry(ipAddress).HostName;
 
