@@ -4,7 +4,6 @@
  * PrintSettingsGroup it belongs to.
  */
 using ObvoVio.DataMaps;
-using EzVWA = ObvoVio.PrinterExtension.Lib.Types;
 
 namespace ObvoVio.PrintSetting
 {

@@ -31,9 +31,9 @@ namespace ObvoVio.PrintSetting
             }
 
             if (obj is Border border)
-                if (border.Parent is Grid gird)
+                if (border.Parent is Grid parentGrid)
                 {
-                    t._grid = gird;
+                    t._grid = parentGrid;
                     return t;
                 }
 

@@ -3,8 +3,6 @@
  */
 using System.IO;
 
-using EzVWA = ObvoVio.PrinterExtension.Lib.Types;
-
 namespace ObvoVio.PrintTicket
 {
     public interface IPrintTicketStreamProvider
