@@ -98,7 +98,7 @@ namespace ObvoVio.Devmode
     {
       try
       {
-        double mm = ((double)microns / 1000.0d);
+        double mm = (microns / 1000.0d);
 
         double inches = mm / 25.4;
 

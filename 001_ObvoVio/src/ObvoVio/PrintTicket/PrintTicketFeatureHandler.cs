@@ -92,7 +92,7 @@ namespace ObvoVio.PrintTicket
             {
                 return null;
             }
-            IPrintSchemaFeature? feature = (IPrintSchemaFeature?)PrintTicket.GetFeatureByKeyName(featureName);
+            IPrintSchemaFeature? feature = PrintTicket.GetFeatureByKeyName(featureName);
             return feature;
         }
 

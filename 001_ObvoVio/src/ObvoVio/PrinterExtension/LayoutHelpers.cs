@@ -132,7 +132,7 @@ namespace ObvoVio.PrinterExtension
             // The display is picked from the requested center truncated to whole pixels, and
             // Screen.Bounds covers the whole display, taskbar included.
             System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromPoint(dp);
-            Rect bounds = new Rect((double)screen.Bounds.X, (double)screen.Bounds.Y, (double)screen.Bounds.Width, screen.Bounds.Height);
+            Rect bounds = new Rect(screen.Bounds.X, screen.Bounds.Y, screen.Bounds.Width, screen.Bounds.Height);
 
             rectScreenCoords = CheckBounds(rectScreenCoords, bounds, 10);
 
@@ -160,7 +160,7 @@ namespace ObvoVio.PrinterExtension
                 System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromPoint(dp);
 
 
-                Rect bounds = new Rect((double)screen.Bounds.X, (double)screen.Bounds.Y, (double)screen.Bounds.Width, screen.Bounds.Height);
+                Rect bounds = new Rect(screen.Bounds.X, screen.Bounds.Y, screen.Bounds.Width, screen.Bounds.Height);
                 // Width / 2 and Height / 2 are integer divisions, so an odd display size drops
                 // half a pixel from the center.
                 Point boundsCenter = new Point(screen.Bounds.X + screen.Bounds.Width / 2, screen.Bounds.Y + screen.Bounds.Height / 2);

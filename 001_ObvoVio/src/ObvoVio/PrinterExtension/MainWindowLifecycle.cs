@@ -191,7 +191,7 @@ namespace ObvoVio.PrinterExtension
 
                 // Taller grids give more rows. Example: 8 tiles in a 400 by 300 grid gives 0.75 *
                 // 1.7 * 8 = 10.2; its square root is 3.19, which rounds to 3 rows.
-                TilesPerRow = (TileGridHeight / TileGridWidth) * 1.7 * (double)TileCount; // two columns -- 2/2 -- for 6 tiles
+                TilesPerRow = (TileGridHeight / TileGridWidth) * 1.7 * TileCount; // two columns -- 2/2 -- for 6 tiles
                 TilesPerRow = Math.Sqrt(TilesPerRow); //  1.714
                 TilesPerRow = Math.Round(TilesPerRow); // 2
 

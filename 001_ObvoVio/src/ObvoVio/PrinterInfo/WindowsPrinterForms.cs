@@ -453,7 +453,7 @@ namespace ObvoVio.PrinterInfo
 					if (nForms > 0)
 					{
 						// Allocate receive buffer
-						pFN = Marshal.AllocHGlobal((int)(nForms * 2 * sizeof(int) + 32));
+						pFN = Marshal.AllocHGlobal(nForms * 2 * sizeof(int) + 32);
 						// DC_PAPERSIZE works with pairs of dwords 
 
 						nForms = NativeMethods.DeviceCapabilities(printerName, formNameBuffer,

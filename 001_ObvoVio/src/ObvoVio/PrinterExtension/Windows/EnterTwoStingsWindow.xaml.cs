@@ -85,7 +85,7 @@ namespace ObvoVio.PrinterExtension.Windows
 
         private new bool? ShowDialog()
         {
-            return (bool?)base.ShowDialog();
+            return base.ShowDialog();
         }
 
         public string Title2

@@ -382,8 +382,8 @@ namespace ObvoVio.PrinterExtension.Windows
                     PageSizeTest.Height = new GridLength(0, GridUnitType.Pixel);
                 }
 
-                double PW = (double)PageWidth;
-                double PH = (double)PageHeight;
+                double PW = PageWidth;
+                double PH = PageHeight;
 
                 // For ExpandPage, the margins are added outside the page, so the printed sheet and
                 // its dimension labels grow while the image keeps the original size.
@@ -396,11 +396,11 @@ namespace ObvoVio.PrinterExtension.Windows
                 PageHeightTextBlock.Text = "← " + MicronsToString(PH, UseInches ? 1 : 0) + " →";
                 PageWidthTextBlock.Text = "← " + MicronsToString(PW, UseInches ? 1 : 0) + " →";
 
-                double IW = (double)PageWidth;
-                double IH = (double)PageHeight;
+                double IW = PageWidth;
+                double IH = PageHeight;
                 double scale = 1.0;
-                double halfMargX = (double)tmpLeftRight;
-                double halfMargY = (double)tmpTopBottom;
+                double halfMargX = tmpLeftRight;
+                double halfMargY = tmpTopBottom;
 
                 // For ShrinkImage, the image keeps its aspect ratio by using the smaller of the
                 // two shrink factors. For example, a 210000 by 297000 page with 10000 margins
@@ -855,7 +855,7 @@ namespace ObvoVio.PrinterExtension.Windows
         /// passed as the callback state.
         /// </summary>
         private void StartTimer(string arrow)
-        { PressTimer = new System.Threading.Timer(PressTimerCallback, arrow, (int)500, (int)50); }
+        { PressTimer = new System.Threading.Timer(PressTimerCallback, arrow, 500, 50); }
 
         /// <summary>
         /// Runs on a thread-pool thread, so the step is posted to the window's dispatcher at Input
