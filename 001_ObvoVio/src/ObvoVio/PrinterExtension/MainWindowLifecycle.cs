@@ -21,7 +21,6 @@ using Milatec.Log;
 using ObvoVio.Snmp;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
-using System.Windows.Controls;
 using ObvoVio.DataMaps;
 using ObvoVio.PrinterExtension.Windows;
 using ObvoVio.PrinterInfo;
